@@ -17,6 +17,7 @@ public class CarController : MonoBehaviour {
 	public int DefaultWheelID;
 	public int DefaultWheelSize;
 	public bool FirstCar;
+	public bool FreeDecals;
 	public Color DefaultColor;
 	public Transform IconCameraTransform;
 	[HideInInspector]

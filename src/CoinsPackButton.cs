@@ -1,9 +1,7 @@
 using CodeStage.AntiCheat.ObscuredTypes;
-using MoreMountains.NiceVibrations;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using YANDEX;
 
 public class CoinsPackButton : MonoBehaviour
 {

@@ -7,16 +7,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 
-/// <summary>
-/// Quarter-turn directions for RotateTexture; PaintZone entries also end with one of these names.
-/// </summary>
-public enum Rotate
-{
-    None,
-    Left,
-    Right
-}
-
 public class DecalCreator : Singleton<DecalCreator>
 {
     private static readonly Vector2 _textureSize = new Vector2(1024, 1024);

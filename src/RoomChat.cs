@@ -2,7 +2,6 @@ using Photon;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using ArabicSupport;
 
 
 public class RoomChat : Photon.MonoBehaviour

@@ -61,7 +61,7 @@ public class SaveConverter
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate(CarInformation.Instance.GetPrefab(garageObj.Prefab), Vector3.one * 1000f, Quaternion.identity);
 		CarController component = gameObject.GetComponent<CarController>();
-		component.Load(garageObj, remap: true);
+		component.Load(garageObj, quiet: true);
 		byte[] save = component.GetSave();
 		garageObj.Save = save;
 		GarageController.SaveGarage();

@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Unity serializes these as integers, so reordering changes saved settings.
 /// </summary>
-public enum AxleParametr
+public enum AxleParameter
 {
 	Camber,
 	Height,

@@ -1,0 +1,107 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Build;
+
+/// <summary>
+/// The scenes as the editor would hold them: the objects each scene's scripts look up, with their
+/// serialized fields set. Buttons carry plain names.
+/// </summary>
+public static partial class Scenes
+{
+    public static void Register()
+    {
+        Engine.RegisterScene("Loading", Loading);
+        Engine.RegisterScene("Shop", Shop);
+        Engine.RegisterScene("Garage", Garage);
+        foreach (var map in Assets.MapNames)
+            Engine.RegisterScene(map, () => Map(map));
+    }
+
+    private static void Camera()
+    {
+        var camera = Go("Main Camera");
+        camera.tag = "MainCamera";
+        Add<UnityEngine.Camera>(camera);
+    }
+
+    /// <summary>The first scene; its canvas stays for the whole game (LoaderUI keeps it).</summary>
+    private static void Loading()
+    {
+        Camera();
+        var ui = Go("GeneralUI");
+        var popUp = Go("PopUp", ui.transform);
+        var window = Go("PopUpWindow", popUp.transform, false);
+        Add<PopUpController>(popUp, "_window", window, "_title", Text(window.transform, "PopUpTitle"), "_text", Text(window.transform, "PopUpText"),
+            "_confirm", Button(window.transform, "Confirm"), "_cancel", Button(window.transform, "Cancel"));
+        var info = Go("Info", ui.transform, false);
+        Add<LoaderUI>(ui, "_fade", Go("Fade", ui.transform, false), "_info", info, "_infoText", Text(info.transform, "InfoText"));
+        var consent = Go("Consent", ui.transform);
+        var consentPanel = Go("ConsentPanel", consent.transform, false);
+        Text(consentPanel.transform, "ConsentText", "Allow personalised ads?");
+        var gdpr = Add<GDPRPanelController>(consent, "_panel", consentPanel);
+        Button(consentPanel.transform, "Accept", gdpr, "Accept");
+        Button(consentPanel.transform, "Decline", gdpr, "Decline");
+        var system = Go("System", ui.transform);
+        Add<MusicController>(system, "_click", Add<AudioSource>(system));
+        Add<AdController>(system);
+        Add<InternetConnection>(system);
+        Add<FacebookController>(system);
+        Add<CarCore>(system);
+        Add<LoadingScreen>(Go("LoadingScreen"));
+    }
+
+    private static void Coins(Transform parent)
+    {
+        var coins = Go("CoinsIndicator", parent);
+        var notEnough = Go("NotEnough", coins.transform, false);
+        Text(notEnough.transform, "NotEnoughText", "Not enough coins");
+        Button(notEnough.transform, "Close", () => notEnough.SetActive(false));
+        Add<CoinsIndicator>(coins, "_coinsCount", Text(coins.transform, "Coins"), "_addText", Text(coins.transform, "CoinsAdd"),
+            "_noEnoughtPanel", notEnough, "_animationController", Add<Animation>(coins), "_addAnimationName", "CoinsAdd");
+    }
+
+    private static void Locations(Transform parent)
+    {
+        var general = Go("GeneralCanvas", parent);
+        var locations = Go("Locations", general.transform);
+        var buttons = new[] { "Garage", "Shop" }.Select(scene => Button(locations.transform, scene, () => LoaderUI.instance.LoadScene(scene))).ToArray();
+        Add<GeneralCanvas>(general, "_locationButtons", locations, "_locationButtonsList", buttons);
+    }
+
+    private static void Shop()
+    {
+        Camera();
+        Add<CarSpawner>(Go("CarSpawn"));
+        var canvas = Go("ShopCanvas");
+        Locations(canvas.transform);
+        Coins(canvas.transform);
+        var shop = Go("CarShop", canvas.transform);
+        var carShop = Add<CarShop>(shop, "_nextCar", Button(shop.transform, "Next"), "_previousCar", Button(shop.transform, "Previous"),
+            "_lock", Go("Lock", shop.transform), "_costText", Text(shop.transform, "Cost"), "_nameText", Text(shop.transform, "CarName"));
+        Set(carShop, "_buyButton", Button(shop.transform, "Buy", carShop, "BuyClick"));
+    }
+
+    private static void Garage()
+    {
+        var camera = Go("Main Camera");
+        camera.tag = "MainCamera";
+        Add<UnityEngine.Camera>(camera);
+        var spawn = Go("CarSpawn");
+        Add<CarSpawner>(spawn);
+        Add<GarageOrbitCamera>(camera, "CentralPoint", spawn.transform);
+        Add<GarageController>(Go("GarageController"));
+        var canvas = Go("GarageCanvas");
+        Locations(canvas.transform);
+        Coins(canvas.transform);
+        var list = Go("CarGarage", canvas.transform);
+        Add<CarGarage>(list, "_carListParrent", Go("CarList", list.transform).transform, "_carListElementPrefab", Assets.CarIcon);
+        GaragePanels(canvas.transform, camera);
+    }
+
+    static partial void GaragePanels(Transform canvas, GameObject camera);
+
+    static partial void MapScene(string map);
+
+    private static void Map(string map) => MapScene(map);
+}

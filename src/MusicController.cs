@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MusicController : Singleton<MusicController>
+{
+    [SerializeField]
+    private AudioSource _click;
+
+    public void ClickPlay()
+    {
+        _click.Play();
+    }
+}

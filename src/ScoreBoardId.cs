@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class ScoreBoardId
+{
+    public GameMode Mode;
+    public string ID;
+}

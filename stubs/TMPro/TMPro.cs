@@ -1,0 +1,26 @@
+// Stand-in for TextMesh Pro's TMPro text components (the text they hold).
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField]
+        protected string m_text = "";
+
+        public virtual string text
+        {
+            get => m_text;
+            set => m_text = value;
+        }
+    }
+
+    public class TextMeshProUGUI : TMP_Text
+    {
+    }
+
+    public class TextMeshPro : TMP_Text
+    {
+    }
+}
