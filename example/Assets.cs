@@ -83,6 +83,8 @@ public static class Assets
         var decal = Build.Material("Car_Decal", Color.white);
         var chassis = Build.Go("Chassis", chassisRoot.transform);
         var chassisRenderer = Renderer(chassis, body, Build.Material("Car_Paint_Stripe", Color.white), decal);
+        chassis.layer = 8;
+        chassis.tag = "Decal";
         var decalMesh = Build.Go("DecalMesh", chassis.transform);
         decalMesh.layer = 8;
         decalMesh.tag = "Decal";
@@ -108,6 +110,7 @@ public static class Assets
             return Build.Add<RCC_WheelCollider>(go, "wheelModel", model.transform, "suspensionDistance", 0.2f, "spring", 35000f, "damper", 2500f);
         }).ToArray();
         var icon = Build.Go("IconPoint", car.transform);
+        Build.Add<CarProjecton>(Build.Go("Projection", car.transform));
         Build.Add<TextMeshPro>(Build.Go("Nickname", car.transform));
         Build.Add<CarNickname>(car.transform.Find("Nickname").gameObject);
 

@@ -46,8 +46,9 @@ public static class Host
                 Engine.Wait(float.Parse(name, CultureInfo.InvariantCulture));
                 return "";
             case "click":
-                var button = Engine.Roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Button>())
-                    .LastOrDefault(b => b.gameObject.name == name && b.interactable);
+                var buttons = Engine.Roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Button>()).Where(b => b.interactable).ToList();
+                // By name, else by the label on it (list elements share one name).
+                var button = buttons.LastOrDefault(b => b.gameObject.name == name) ?? buttons.LastOrDefault(b => b.GetComponentInChildren<Text>()?.text == name);
                 if (button == null) return "no active button " + name;
                 button.Click();
                 break;

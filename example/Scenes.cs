@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -14,6 +15,7 @@ public static partial class Scenes
         Engine.RegisterScene("Loading", Loading);
         Engine.RegisterScene("Shop", Shop);
         Engine.RegisterScene("Garage", Garage);
+        Engine.RegisterScene("Tuning", Tuning);
         foreach (var map in Assets.MapNames)
             Engine.RegisterScene(map, () => Map(map));
     }
@@ -36,6 +38,8 @@ public static partial class Scenes
             "_confirm", Button(window.transform, "Confirm"), "_cancel", Button(window.transform, "Cancel"));
         var info = Go("Info", ui.transform, false);
         Add<LoaderUI>(ui, "_fade", Go("Fade", ui.transform, false), "_info", info, "_infoText", Text(info.transform, "InfoText"));
+        // Before the consent panel: CarCore.Initialize hooks the tracker to GDPRResult before a kept answer is raised.
+        Add<LoadingScreen>(Go("LoadingScreen"));
         var consent = Go("Consent", ui.transform);
         var consentPanel = Go("ConsentPanel", consent.transform, false);
         Text(consentPanel.transform, "ConsentText", "Allow personalised ads?");
@@ -48,7 +52,6 @@ public static partial class Scenes
         Add<InternetConnection>(system);
         Add<FacebookController>(system);
         Add<CarCore>(system);
-        Add<LoadingScreen>(Go("LoadingScreen"));
     }
 
     private static void Coins(Transform parent)
@@ -65,7 +68,7 @@ public static partial class Scenes
     {
         var general = Go("GeneralCanvas", parent);
         var locations = Go("Locations", general.transform);
-        var buttons = new[] { "Garage", "Shop" }.Select(scene => Button(locations.transform, scene, () => LoaderUI.instance.LoadScene(scene))).ToArray();
+        var buttons = new[] { "Garage", "Tuning", "Shop" }.Select(scene => Button(locations.transform, scene, () => LoaderUI.instance.LoadScene(scene))).ToArray();
         Add<GeneralCanvas>(general, "_locationButtons", locations, "_locationButtonsList", buttons);
     }
 
@@ -82,24 +85,62 @@ public static partial class Scenes
         Set(carShop, "_buyButton", Button(shop.transform, "Buy", carShop, "BuyClick"));
     }
 
-    private static void Garage()
+    /// <summary>The garage and the tuning scene share the spawned current car, its camera and the menu.</summary>
+    private static Transform CarScene(string canvasName, out GameObject camera)
     {
-        var camera = Go("Main Camera");
+        camera = Go("Main Camera");
         camera.tag = "MainCamera";
         Add<UnityEngine.Camera>(camera);
         var spawn = Go("CarSpawn");
         Add<CarSpawner>(spawn);
         Add<GarageOrbitCamera>(camera, "CentralPoint", spawn.transform);
         Add<GarageController>(Go("GarageController"));
-        var canvas = Go("GarageCanvas");
+        var canvas = Go(canvasName);
         Locations(canvas.transform);
         Coins(canvas.transform);
-        var list = Go("CarGarage", canvas.transform);
-        Add<CarGarage>(list, "_carListParrent", Go("CarList", list.transform).transform, "_carListElementPrefab", Assets.CarIcon);
-        GaragePanels(canvas.transform, camera);
+        return canvas.transform;
     }
 
-    static partial void GaragePanels(Transform canvas, GameObject camera);
+    private static void Garage()
+    {
+        var canvas = CarScene("GarageCanvas", out _);
+        var list = Go("CarGarage", canvas);
+        Add<CarGarage>(list, "_carListParrent", Go("CarList", list.transform).transform, "_carListElementPrefab", Assets.CarIcon);
+        var panels = new List<Panel>();
+        AccountWindows(canvas, panels);
+        PlayPanels(canvas, panels);
+        OnlinePanels(canvas, panels);
+        Add<PanelViewQueue>(canvas.gameObject, "_panels", panels.ToArray());
+    }
+
+    /// <summary>Where the car is tuned: the car is not merged here (CarController.Load), so its parts can be painted.</summary>
+    private static void Tuning()
+    {
+        var canvas = CarScene("TuningCanvas", out var camera);
+        var panels = new List<Panel>();
+        TuningPanels(canvas, camera, panels);
+        DecalPanels(canvas, camera, panels);
+        Add<PanelViewQueue>(canvas.gameObject, "_panels", panels.ToArray());
+    }
+
+    /// <summary>A panel the garage's PanelViewQueue opens by name, and the menu button that opens it.</summary>
+    public static GameObject Panel(Transform canvas, string name, List<Panel> panels)
+    {
+        var panel = Go(name, canvas, false);
+        panels.Add(Add<Panel>(panel));
+        Button(canvas, "Open" + name, () => Singleton<PanelViewQueue>.instance.Show(name));
+        return panel;
+    }
+
+    static partial void TuningPanels(Transform canvas, GameObject camera, List<Panel> panels);
+
+    static partial void DecalPanels(Transform canvas, GameObject camera, List<Panel> panels);
+
+    static partial void AccountWindows(Transform canvas, List<Panel> panels);
+
+    static partial void PlayPanels(Transform canvas, List<Panel> panels);
+
+    static partial void OnlinePanels(Transform canvas, List<Panel> panels);
 
     static partial void MapScene(string map);
 

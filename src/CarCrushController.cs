@@ -36,7 +36,7 @@ public class CarCrushController : MonoBehaviour {
 	private IEnumerator Wait () {
 		_canCrush = false;
 		yield return new WaitForSeconds(_crushWaitTime);
-		_canCrush = true;
+		_canCrush = _currentCrushCount < _crushCount;
 	}
 
 	/// <summary>

@@ -108,7 +108,9 @@ public class DecalCreator : Singleton<DecalCreator>
 
         // Only hits on objects tagged "Decal" are painted. PlaceDecal then lets listeners react,
         // such as enabling the buy button.
+        brush.BrushTexture = _currentSticker;
         _inkCanvas.Paint(brush, hit);
+        (editTexture2D = new Texture2D(2, 2)).LoadImage(_inkCanvas.SaveRenderTextureToPNG());
         placed = true;
 
         if(PlaceDecal != null)
@@ -178,9 +180,10 @@ public class DecalCreator : Singleton<DecalCreator>
 
     private void RotateCurrent(Rotate rotate)
     {
+        var rotated = RotateTexture(_currentSticker, rotate);
         if(_currentSticker != null)
             Destroy(_currentSticker);
-        _currentSticker = RotateTexture(_currentSticker, rotate);
+        _currentSticker = rotated;
         previewImage.texture = _currentSticker;
     }
 
@@ -206,11 +209,15 @@ public class DecalCreator : Singleton<DecalCreator>
         else
             decal.SetPixels(new Color[decal.width*decal.height]);
         decal.Apply();
+        _decalTexture = decal;
         GarageController.CurrentCar.GetComponent<DecalController>().SetTexture(decal);
+        // The car shows the sticker canvas, a copy of the decal that taps paint on.
+        instance._inkCanvas.SetTexture(Instantiate(decal));
     }
 
     public static void Save()
     {
+        File.WriteAllBytes(currentTexturePath, _decalTexture.GetRawTextureData());
     }
 }
 

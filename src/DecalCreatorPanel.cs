@@ -30,6 +30,7 @@ public class DecalCreatorPanel : MonoBehaviour
         });
         
         DecalCreator.PlaceDecal += new Action(this.PlaceDecal);
+        _decalCost = PriceController.CalculatePrice(Globals.DECAL_COST);
     }
 
     private void OnDestroy()
@@ -58,6 +59,7 @@ public class DecalCreatorPanel : MonoBehaviour
         _rigidbody = car.GetComponent<Rigidbody>();
         // The car is held still while painting. OnDisable restores physics.
         _rigidbody.isKinematic = true;
+        DecalCreator.Load(GarageController.CurrentCar.GarageObj.ID);
         decals = new GameObject("DecalsCopy");
         MeshRenderer[] meshRenderers = car.GetComponentsInChildren<MeshRenderer>();
         foreach (var meshRenderer in meshRenderers)

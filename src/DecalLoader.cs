@@ -39,9 +39,7 @@ public class DecalLoader
         // list.
         Load();
 
-        // The existence check uses the bare folder path, while creation prefixes the document
-        // path.
-        if (!Directory.Exists(Globals.CAR_DECAL_PATH))
+        if (!Directory.Exists(Tools.GetDocumentPath() + Globals.CAR_DECAL_PATH))
         {
             Directory.CreateDirectory(Tools.GetDocumentPath() + Globals.CAR_DECAL_PATH);
         }

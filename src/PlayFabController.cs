@@ -62,6 +62,7 @@ public static class PlayFabController
             AdController.CheckPlayerInventory();
             SynchronizationEvent?.Invoke(false);
             AuthenticateComplete?.Invoke(true);
+            PhotonNetwork.playerName = UserTitleInfo.DisplayName;
             NameChanged?.Invoke(UserTitleInfo.DisplayName);
             complete?.Invoke();
         });
@@ -71,7 +72,7 @@ public static class PlayFabController
     {
         PlayFabClientAPI.UpdateUserTitleDisplayName(new UpdateUserTitleDisplayNameRequest { DisplayName = name }, result =>
         {
-            UserTitleInfo.DisplayName = result.DisplayName;
+            UserTitleInfo.DisplayName = PhotonNetwork.playerName = result.DisplayName;
             NameChanged?.Invoke(result.DisplayName);
             callback?.Invoke(result.DisplayName);
         }, GenerateErrorMessage);

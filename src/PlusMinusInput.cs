@@ -33,6 +33,7 @@ public class PlusMinusInput : MonoBehaviour
 
     private void Awake()
     {
+        _value = Mathf.Clamp(_value, _min, _max);
         var plus = transform.Find("Plus");
         if (plus != null)
             plus.GetComponent<Button>().onClick.AddListener(Plus);

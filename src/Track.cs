@@ -57,6 +57,9 @@ public class Track : Singleton<Track>
         if (PhotonNetwork.inRoom && view != null && view.instantiationData != null && view.instantiationData.Length > 0
             && view.instantiationData[0] is byte[] save && save.Length > 0)
             car.Load(save);
+        // An online car's label shows the player's name.
+        if (PhotonNetwork.inRoom && car.GetComponentInChildren<CarNickname>(true) is CarNickname nickname)
+            nickname.GetComponent<TMPro.TMP_Text>().text = PhotonNetwork.playerName;
 
         // The car's solid collider is the one checkpoints see.
         var collider = Array.Find(car.GetComponentsInChildren<Collider>(), c => !c.isTrigger);

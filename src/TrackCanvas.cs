@@ -153,6 +153,7 @@ public class TrackCanvas : Singleton<TrackCanvas>
 
     public void LoadMenu(string name = "Garage")
     {
+        Time.timeScale = 1;
         LoaderUI.instance.LoadScene(name);
 
         if (AdController.TimeToShow(AdType.Interstitial))

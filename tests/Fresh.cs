@@ -67,3 +67,27 @@ public static class Fresh
     public static T Find<T>(string name = null) where T : Component => Engine.Roots.ToArray()
         .SelectMany(r => r.GetComponentsInChildren<T>(true)).FirstOrDefault(c => name == null || c.gameObject.name == name);
 }
+
+public static class Play
+{
+    /// <summary>A fresh player who took the free first car and is in the Garage with it.</summary>
+    public static CarController GarageWithFirstCar()
+    {
+        Fresh.Game();
+        Fresh.Click("Buy");
+        Fresh.Click("Confirm");
+        Engine.Wait(3);
+        Assert.Equal("Garage", Fresh.Scene);
+        return GarageController.CurrentCar;
+    }
+
+    /// <summary>The same player, gone from the Garage to the Tuning scene, where the panels are.</summary>
+    public static CarController TuningWithFirstCar()
+    {
+        GarageWithFirstCar();
+        Fresh.Click("Tuning");
+        Engine.Wait(1);
+        Assert.Equal("Tuning", Fresh.Scene);
+        return GarageController.CurrentCar;
+    }
+}

@@ -179,8 +179,9 @@ namespace Es.InkPainter
         /// 現在表示されているメインテクスチャを変更する
         /// </summary>
         /// <param name="texture2D"></param>
-        void SetTexture(Texture2D texture2D)
+        public void SetTexture(Texture2D texture2D)
         {
+            Init();
             ReleaseRenderTexture();
             //破棄
             if (paintSet.mainTexture != null)
@@ -546,6 +547,7 @@ namespace Es.InkPainter
             if (TuningSingelton<DecalController>.instance.CurrentDecal == _activeDecal)
             {
                 GarageController.CurrentCar.Save();
+                GarageController.UpdateCarIcon();
             }
             Singleton<DecalPanel>.instance.Install(_activeDecal);
             
