@@ -17,6 +17,7 @@ public static class Host
     {
         Directory.CreateDirectory(dataPath);
         Engine.DataPath = dataPath;
+        PlayFab.PlayFabClientAPI.RewardCoins = PriceController.CalculatePrice(Globals.GARAGE_REWARD_COINS);
         Assets.Register();
         Scenes.Register();
     }

@@ -134,9 +134,8 @@ namespace PlayFab
         public static bool Offline;
         // Stand-in only: every ExecuteCloudScript call, in order.
         public static readonly List<ExecuteCloudScriptRequest> CloudScriptCalls = new List<ExecuteCloudScriptRequest>();
-        // Stand-in only: the title's own cloud script functions, if the host supplies them:
-        // (the account's virtual currency, parameter) -> result. Without one a call only answers.
-        public static readonly Dictionary<string, Func<Dictionary<string, int>, object, object>> CloudScriptHandlers = new Dictionary<string, Func<Dictionary<string, int>, object, object>>();
+        // Stand-in only: the reward the title's addReward script pays (title data the host sets).
+        public static int RewardCoins;
 
         private static string _playFabId;
 
@@ -297,8 +296,14 @@ namespace PlayFab
             CloudScriptCalls.Add(request);
             Request(true, (store, account) =>
             {
-                object result = CloudScriptHandlers.TryGetValue(request.FunctionName ?? string.Empty, out Func<Dictionary<string, int>, object, object> handler) ? handler(account.VirtualCurrency, request.FunctionParameter) : null;
-                return new ExecuteCloudScriptResult { FunctionName = request.FunctionName, FunctionResult = result };
+                // The title's scripts the game calls, as their names say: keep the sent coins, add a reward.
+                account.VirtualCurrency.TryGetValue("CN", out int coins);
+                if (request.FunctionName == "synchronizeCoins")
+                    coins = (int)request.FunctionParameter.GetType().GetProperty("someValue").GetValue(request.FunctionParameter);
+                else if (request.FunctionName == "addReward")
+                    coins += RewardCoins;
+                account.VirtualCurrency["CN"] = coins;
+                return new ExecuteCloudScriptResult { FunctionName = request.FunctionName };
             }, resultCallback, errorCallback);
         }
 
