@@ -359,4 +359,23 @@ public class PlayTests
         hud.HurryUpStop();
         Assert.False(Shown("HurryUp"));
     }
+
+    [Fact]
+    public void AnimationControlCallsBackOnceItsClipHasPlayed()
+    {
+        Fresh.Game(start: false);
+        var go = new GameObject("Animated");
+        go.SetActive(false);
+        var animation = go.AddComponent<Animation>();
+        Build.Set(go.AddComponent<AnimationContoll>(), "_animationOn", true);
+        go.SetActive(true);
+        bool called = false;
+        var routine = (System.Collections.IEnumerator)typeof(AnimationContoll).GetMethod("PlayAnimationWithCallback",
+            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(go.GetComponent<AnimationContoll>(), new object[] { "Show", (Action)(() => called = true) });
+        go.GetComponent<AnimationContoll>().StartCoroutine(routine);
+        Assert.Equal("Show", animation.LastPlayed);
+        Assert.False(called);
+        Engine.Step(2);
+        Assert.True(called);
+    }
 }

@@ -21,8 +21,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 
         public static implicit operator ObscuredInt(int value) => new ObscuredInt(value);
         public static implicit operator int(ObscuredInt value) => value.Value;
-        public static bool operator ==(ObscuredInt a, ObscuredInt b) => a.Value == b.Value;
-        public static bool operator !=(ObscuredInt a, ObscuredInt b) => a.Value != b.Value;
 
         public bool Equals(ObscuredInt other) => Value == other.Value;
         public override bool Equals(object obj) => obj is ObscuredInt o && Equals(o);
@@ -54,7 +52,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
         public static void SetInt(string key, int value) => PlayerPrefs.SetInt(key, value);
         public static string GetString(string key, string defaultValue = "") => PlayerPrefs.GetString(key, defaultValue);
         public static void SetString(string key, string value) => PlayerPrefs.SetString(key, value);
-        public static bool HasKey(string key) => PlayerPrefs.HasKey(key);
         public static void DeleteKey(string key) => PlayerPrefs.DeleteKey(key);
 
         public static byte[] GetByteArray(string key)

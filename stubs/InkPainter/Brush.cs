@@ -17,21 +17,12 @@ namespace Es.InkPainter
 
         public enum NormalBlendType
         {
-            UseBrush,
-            Add,
-            Sub,
-            Min,
-            Max
+            UseBrush
         }
 
         public enum HeightBlendType
         {
-            UseBrush,
-            Add,
-            Sub,
-            Min,
-            Max,
-            ColorRGB_HeightA
+            UseBrush
         }
 
         [SerializeField] private Texture brushTexture;

@@ -7,12 +7,7 @@ namespace Kochava
 
     public enum DebugLogLevel
     {
-        none,
-        error,
-        warn,
-        info,
-        debug,
-        trace
+        none
     }
 
     public static class Tracker

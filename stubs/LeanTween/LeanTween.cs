@@ -5,8 +5,7 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-    notUsed,
-    linear
+    linear = 1
 }
 
 // One scale tween: from the transform's scale at the start to `to` over `time` seconds.

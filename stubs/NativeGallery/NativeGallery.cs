@@ -9,8 +9,7 @@ public static class NativeGallery
     public enum Permission
     {
         Denied,
-        Granted,
-        ShouldAsk
+        Granted
     }
 
     public struct ImageProperties

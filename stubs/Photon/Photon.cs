@@ -41,9 +41,7 @@ public enum DisconnectCause
 
 public enum ReceiverGroup
 {
-    Others,
-    All,
-    MasterClient
+    All = 1
 }
 
 public class TypedLobby
@@ -91,7 +89,6 @@ public class Room : RoomInfo
 public class PhotonView : UnityEngine.MonoBehaviour
 {
     public object[] instantiationData;
-    public bool isMine = true;
 }
 
 public static class PhotonNetwork

@@ -43,9 +43,7 @@ public class RCC_Camera : MonoBehaviour
     public enum CameraMode
     {
         TPS,
-        FPS,
-        WHEEL,
-        FIXED
+        FPS
     }
 
     public GameObject playerCar;

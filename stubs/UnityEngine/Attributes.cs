@@ -68,13 +68,11 @@ namespace UnityEngine
     public enum FilterMode
     {
         Point,
-        Bilinear,
-        Trilinear
+        Bilinear
     }
 
     public enum TextureFormat
     {
-        RGB24 = 3,
         RGBA32 = 4,
         ARGB32 = 5
     }
@@ -93,23 +91,11 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0,
-        FreezePositionX = 2,
-        FreezePositionY = 4,
-        FreezePositionZ = 8,
-        FreezeRotation = 112,
-        FreezeAll = 126
+        FreezePositionZ = 8
     }
 
     public enum KeyCode
     {
-        None = 0,
-        Escape = 27,
-        Space = 32,
-        A = 97,
-        D = 100,
-        Q = 113,
-        S = 115,
-        W = 119
+        Q = 113
     }
 }

@@ -13,10 +13,5 @@ namespace UnityEngine
             isPlaying = true;
             PlayCount++;
         }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         [SerializeField] private string m_name = "";
 
         public virtual string name { get => m_name; set => m_name = value; }
-        public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override int GetHashCode() => _id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -39,8 +38,6 @@ namespace UnityEngine
         {
             if (obj) Engine.destroyQueue.Add(obj);
         }
-
-        public static void Destroy(Object obj, float delay) => Destroy(obj);
 
         public static void DestroyImmediate(Object obj)
         {
@@ -152,7 +149,6 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => GetComponents<T>().FirstOrDefault();
-        public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 
@@ -202,11 +198,8 @@ namespace UnityEngine
         public GameObject gameObject => go;
         public Transform transform => go?.transform;
         public override string name { get => go.name; set => go.name = value; }
-        public string tag { get => go.tag; set => go.tag = value; }
         public bool CompareTag(string tag) => go.CompareTag(tag);
         public T GetComponent<T>() => go.GetComponent<T>();
-        public Component GetComponent(Type type) => go.GetComponent(type);
-        public T[] GetComponents<T>() => go.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
@@ -359,12 +352,7 @@ namespace UnityEngine
             if (routine != null) routine.stopped = true;
         }
 
-        public void StopAllCoroutines() => Engine.coroutines.Where(c => c.owner == this).ToList().ForEach(c => c.stopped = true);
-        public void Invoke(string methodName, float time) => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, -1));
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
             => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, repeatRate));
-
-        public void CancelInvoke() => Engine.invokes.RemoveAll(i => i.owner == this);
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; private set; }
         public static float fixedTime => time;
         public static float unscaledTime { get; private set; }
-        public static float realtimeSinceStartup => unscaledTime;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; private set; }
 
@@ -50,7 +49,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; private set; }
-        public float progress => isDone ? 1 : 0;
         protected void SetDone() => isDone = true;
         internal static AsyncOperation Done() => new AsyncOperation { isDone = true };
     }
@@ -122,7 +120,6 @@ namespace UnityEngine
         public static readonly List<string> OpenedURLs = new List<string>();
         public static string persistentDataPath => Engine.DataPath;
         public static string version => "1.0";
-        public static bool isPlaying => true;
         public static void OpenURL(string url) => OpenedURLs.Add(url);
     }
 
@@ -184,7 +181,6 @@ namespace UnityEngine
         public static void SetString(string key, string value) => Set(key, value);
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void DeleteKey(string key) => Values.Remove(key);
-        public static void DeleteAll() => Values.Clear();
 
         public static void Save()
         {
@@ -201,7 +197,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) => this.text = text;
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public static class Resources

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
         public Vector2 deltaPosition { get; set; }
     }
@@ -15,7 +14,6 @@ namespace UnityEngine
         private static Vector3 _mousePosition;
         private static bool _mouseDown;
         private static bool _mouseUp;
-        private static bool _mouseHeld;
         private static readonly List<KeyCode> _keysDown = new List<KeyCode>();
         private static readonly List<Touch> _touches = new List<Touch>();
 
@@ -33,7 +31,6 @@ namespace UnityEngine
         // Only button 0 (the touch/left button) is played by the host.
         public static bool GetMouseButtonDown(int button) => button == 0 && _mouseDown;
         public static bool GetMouseButtonUp(int button) => button == 0 && _mouseUp;
-        public static bool GetMouseButton(int button) => button == 0 && _mouseHeld;
         public static bool GetKeyDown(KeyCode key) => _keysDown.Contains(key);
 
         // Stand-in only: the host's side. Down/up flags, keys and touches last until the end of the frame.
@@ -41,13 +38,6 @@ namespace UnityEngine
         {
             _mousePosition = pos;
             _mouseDown = true;
-            _mouseHeld = true;
-        }
-
-        public static void ReleaseMouse()
-        {
-            _mouseUp = true;
-            _mouseHeld = false;
         }
 
         public static void PressKey(KeyCode key) => _keysDown.Add(key);

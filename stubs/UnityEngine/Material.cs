@@ -85,12 +85,10 @@ namespace UnityEngine
             declared.Contains(name) || floats.ContainsKey(name) || vectors.ContainsKey(name) || textures.ContainsKey(name);
 
         public float GetFloat(string name) => floats.TryGetValue(name, out float f) ? f : 0f;
-        public float GetFloat(int nameID) => GetFloat(Shader.NameOf(nameID));
         public void SetFloat(string name, float value) => floats[name] = value;
         public void SetFloat(int nameID, float value) => SetFloat(Shader.NameOf(nameID), value);
 
         public Texture GetTexture(string name) => textures.TryGetValue(name, out Texture t) ? t : null;
-        public Texture GetTexture(int nameID) => GetTexture(Shader.NameOf(nameID));
         public void SetTexture(string name, Texture value) => textures[name] = value;
         public void SetTexture(int nameID, Texture value) => SetTexture(Shader.NameOf(nameID), value);
 

@@ -45,20 +45,6 @@ namespace UnityEngine
             }
         }
 
-        // All submeshes' triangles together, as Unity returns them; setting makes a single submesh.
-        public int[] triangles
-        {
-            get
-            {
-                var all = new List<int>();
-                _subMeshes.ForEach(all.AddRange);
-                return all.ToArray();
-            }
-            set => _subMeshes = new List<int[]> { (int[])value.Clone() };
-        }
-
-        public int[] GetTriangles(int submesh) => (int[])_subMeshes[submesh].Clone();
-
         public void SetTriangles(int[] triangles, int submesh)
         {
             if (submesh < 0 || submesh >= _subMeshes.Count)
@@ -130,27 +116,10 @@ namespace UnityEngine
     {
         [SerializeField]
         private Mesh _mesh;
-        private Mesh _ownMesh;
 
         public Mesh sharedMesh
         {
             get => _mesh;
-            set => _mesh = value;
-        }
-
-        // As in Unity, the first get gives this filter its own copy of a shared mesh.
-        public Mesh mesh
-        {
-            get
-            {
-                if (_mesh != null && !ReferenceEquals(_mesh, _ownMesh))
-                {
-                    _ownMesh = (Mesh)_mesh.CloneObject();
-                    _ownMesh.name = _mesh.name + " Instance";
-                    _mesh = _ownMesh;
-                }
-                return _mesh;
-            }
             set => _mesh = value;
         }
     }

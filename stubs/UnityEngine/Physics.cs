@@ -30,7 +30,6 @@ namespace UnityEngine
         private bool _isKinematic;
         private RigidbodyConstraints _constraints;
         private Vector3 _velocity;
-        private Vector3 _angularVelocity;
 
         public bool isKinematic
         {
@@ -49,18 +48,11 @@ namespace UnityEngine
             get => _velocity;
             set => _velocity = value;
         }
-
-        public Vector3 angularVelocity
-        {
-            get => _angularVelocity;
-            set => _angularVelocity = value;
-        }
     }
 
     public struct ContactPoint
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
     }
 
     public class Collision
@@ -90,7 +82,6 @@ namespace UnityEngine
 
         public Collider collider { get; set; }
         public Transform transform => collider != null ? collider.transform : null;
-        public Vector3 point { get; set; }
         public float distance { get; set; }
 
         // Only a mesh collider reports a texture coordinate.

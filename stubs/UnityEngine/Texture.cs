@@ -166,12 +166,6 @@ namespace UnityEngine
 
         public bool IsCreated() => created;
 
-        public bool Create()
-        {
-            created = true;
-            return true;
-        }
-
         // The contents are lost; drawing into it again re-creates it.
         public void Release()
         {

@@ -268,13 +268,6 @@ namespace UnityEngine.UI
                 m_Options.Add(new OptionData(option));
             }
         }
-
-        // Like Unity: the value goes back to 0 without raising the event.
-        public void ClearOptions()
-        {
-            m_Options.Clear();
-            m_Value = 0;
-        }
     }
 
     public class InputField : Selectable
