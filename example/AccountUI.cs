@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -38,9 +37,8 @@ public static partial class Scenes
         Set(register, "_facebookButton", Button(reg, "Facebook", register, "FacebookLogin"));
 
         var shop = Window(canvas, "Donate", "Coins").transform;
-        TextMeshProUGUI Reward(string n) => Add<TextMeshProUGUI>(Go(n, shop));
-        Add<DonateWindow>(shop.gameObject, "_videoReward", Reward("VideoReward"), "_instagramReward", Reward("InstagramReward"),
-            "_vkReward", Reward("VKReward"), "_videoButton", Button(shop, "Video"), "_instagramButton", Button(shop, "Instagram"),
+        Add<DonateWindow>(shop.gameObject, "_videoReward", Tmp(shop, "VideoReward"), "_instagramReward", Tmp(shop, "InstagramReward"),
+            "_vkReward", Tmp(shop, "VKReward"), "_videoButton", Button(shop, "Video"), "_instagramButton", Button(shop, "Instagram"),
             "_vkButton", Button(shop, "VK"), "_removeADButton", Button(shop, "RemoveAD", () => IAPController.Buy(IAPController.REMOVE_AD)),
             "_inappButtons", new[] { Button(shop, "SmallPack", () => IAPController.Buy("coins_small")), Button(shop, "BigPack", () => IAPController.Buy("coins_big")) });
 

@@ -13,13 +13,9 @@ public static partial class Scenes
         var decals = Panel(canvas, "Decals", panels).transform;
         var editor = Panel(canvas, "DecalEditor", panels).transform;
         var ink = Add<InkCanvasMaterial>(editor.gameObject, "_revertButton", Button(editor, "Undo"));
-        var buy = Add<Button>(Go("Buy", decals));
-        foreach (var state in new[] { "Buy", "Install", "Remove" })
-            Text(buy.transform, state, state);
-        var decalPanel = Add<DecalPanel>(decals.gameObject, "_buyButton", Add<BuyButton>(buy.gameObject, "_buyObject", buy.transform.Find("Buy").gameObject,
-            "_installObject", buy.transform.Find("Install").gameObject, "_removeObject", buy.transform.Find("Remove").gameObject),
-            "_content", Go("DecalList", decals).transform, "_decalButtonPrefab", Assets.DecalButton, "_inkCanvas", ink);
-        buy.onClick.AddPersistentListener(decalPanel, "BuyClick");
+        var decalPanel = Add<DecalPanel>(decals.gameObject, "_content", Go("DecalList", decals).transform,
+            "_decalButtonPrefab", Assets.DecalButton, "_inkCanvas", ink);
+        Set(decalPanel, "_buyButton", BuyButton(decals, decalPanel, "BuyClick"));
         Button(decals, "Import", decalPanel, "Import");
         Button(decals, "Back", decalPanel, "Back");
 

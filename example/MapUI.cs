@@ -27,7 +27,7 @@ public static partial class Scenes
         }
         Add<SingleRunPanel>(panel, "_mapButtonsContent", Go("Maps", panel.transform).transform, "_modeButtonsContent", modes,
             "_buttonPrefab", Assets.RunButton, "_runButton", Button(panel.transform, "Run"));
-        Button(panel.transform, "Back", () => Singleton<PanelViewQueue>.instance.Hide());
+        PanelBack(panel.transform);
     }
 
     static RectTransform Bar(Transform parent, string name, float width)
@@ -46,10 +46,7 @@ public static partial class Scenes
 
     static partial void MapScene(string map)
     {
-        var camera = Go("Main Camera");
-        camera.tag = "MainCamera";
-        Add<UnityEngine.Camera>(camera);
-        var orbit = Add<OrbitCamera>(camera);
+        var orbit = Add<OrbitCamera>(Camera());
         Add<CarSpawner>(Go("Start"));
 
         // A loop of checkpoints (Harbour's is longer), a barrier beside each.
@@ -134,8 +131,7 @@ public static partial class Scenes
         var playerWait = Go("PlayerWait", c, false);
         Text(playerWait.transform, "PlayerWaitText", "Waiting for players");
 
-        var fields = new object[]
-        {
+        Fields(hud,
             "_alert", alert, "_playerWait", playerWait, "_hurryUp", hurryBar, "_startLight", startLight, "_readyAnimation", Add<Animation>(lights),
             "_progressTitle", Tmp(progress, "ProgressTitle"), "_progressData", Text(progress, "Progress"), "_progressObj", progress.gameObject,
             "_scoreTitle", Tmp(score, "ScoreTitle"), "_scoreData", Text(score, "Score"), "_respawnButton", respawn, "_chat", chat,
@@ -143,10 +139,7 @@ public static partial class Scenes
             "_uiArray", new[] { Ui(ScreenType.Game, game), Ui(ScreenType.Pause, pause), Ui(ScreenType.LevelComplete, complete),
                 Ui(ScreenType.DuelComplete, duel), Ui(ScreenType.OpponentWait, wait) },
             "_camera", Add<RCC_Camera>(Go("RCC Camera")), "_dashboardInputs", Add<RCC_DashboardInputs>(Go("Dashboard", c)),
-            "_mobileButtons", Add<RCC_MobileButtons>(Go("MobileButtons", game.transform))
-        };
-        for (int i = 0; i < fields.Length; i += 2)
-            Set(hud, (string)fields[i], fields[i + 1]);
+            "_mobileButtons", Add<RCC_MobileButtons>(Go("MobileButtons", game.transform)));
     }
 
     static UIScreen Ui(ScreenType type, GameObject go) => new UIScreen { type = type, go = new[] { go } };

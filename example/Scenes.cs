@@ -20,11 +20,12 @@ public static partial class Scenes
             Engine.RegisterScene(map, () => Map(map));
     }
 
-    private static void Camera()
+    private static GameObject Camera()
     {
         var camera = Go("Main Camera");
         camera.tag = "MainCamera";
         Add<UnityEngine.Camera>(camera);
+        return camera;
     }
 
     /// <summary>The first scene; its canvas stays for the whole game (LoaderUI keeps it).</summary>
@@ -88,9 +89,7 @@ public static partial class Scenes
     /// <summary>The garage and the tuning scene share the spawned current car, its camera and the menu.</summary>
     private static Transform CarScene(string canvasName, out GameObject camera)
     {
-        camera = Go("Main Camera");
-        camera.tag = "MainCamera";
-        Add<UnityEngine.Camera>(camera);
+        camera = Camera();
         var spawn = Go("CarSpawn");
         Add<CarSpawner>(spawn);
         Add<GarageOrbitCamera>(camera, "CentralPoint", spawn.transform);
@@ -130,6 +129,20 @@ public static partial class Scenes
         panels.Add(Add<Panel>(panel));
         Button(canvas, "Open" + name, () => Singleton<PanelViewQueue>.instance.Show(name));
         return panel;
+    }
+
+    /// <summary>A panel's Back button that closes it.</summary>
+    public static Button PanelBack(Transform panel) => Button(panel, "Back", () => Singleton<PanelViewQueue>.instance.Hide());
+
+    /// <summary>A Buy button showing Buy, Install or Remove as BuyButton sets it; clicking it runs the panel's method.</summary>
+    public static BuyButton BuyButton(Transform panel, Object target, string method)
+    {
+        var buy = Add<Button>(Go("Buy", panel));
+        buy.onClick.AddPersistentListener(target, method);
+        foreach (var state in new[] { "Buy", "Install", "Remove" })
+            Text(buy.transform, state, state);
+        return Add<BuyButton>(buy.gameObject, "_buyObject", buy.transform.Find("Buy").gameObject,
+            "_installObject", buy.transform.Find("Install").gameObject, "_removeObject", buy.transform.Find("Remove").gameObject);
     }
 
     static partial void TuningPanels(Transform canvas, GameObject camera, List<Panel> panels);

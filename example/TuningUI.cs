@@ -21,13 +21,8 @@ public static partial class Scenes
         Button(paint, "Back", picker, "Back");
 
         var wheels = Panel(canvas, "Wheels", panels).transform;
-        var buy = Add<Button>(Go("Buy", wheels));
-        foreach (var state in new[] { "Buy", "Install", "Remove" })
-            Text(buy.transform, state, state);
-        var wheelPanel = Add<WheelPanel>(wheels.gameObject, "buttonsParrent", Go("WheelList", wheels).transform, "wheelButtonPrefab", Assets.WheelButton,
-            "buyButton", Add<BuyButton>(buy.gameObject, "_buyObject", buy.transform.Find("Buy").gameObject,
-                "_installObject", buy.transform.Find("Install").gameObject, "_removeObject", buy.transform.Find("Remove").gameObject));
-        buy.onClick.AddPersistentListener(wheelPanel, "BuyClick");
+        var wheelPanel = Add<WheelPanel>(wheels.gameObject, "buttonsParrent", Go("WheelList", wheels).transform, "wheelButtonPrefab", Assets.WheelButton);
+        Set(wheelPanel, "buyButton", BuyButton(wheels, wheelPanel, "BuyClick"));
         Button(wheels, "Back", wheelPanel, "BackButton");
 
         var suspension = Panel(canvas, "Suspension", panels).transform;
@@ -53,7 +48,7 @@ public static partial class Scenes
         number.onValueChanged.AddListener(_ => plate.SetNumber(number.text, region.text));
         region.onValueChanged.AddListener(_ => plate.SetNumber(number.text, region.text));
         Add<CUIColorPicker>(Go("PlateColor", numberplate)).SetOnValueChangeCallback(plate.SetTextColor);
-        Button(numberplate, "Back", () => Singleton<PanelViewQueue>.instance.Hide());
+        PanelBack(numberplate);
 
         var settings = Panel(canvas, "CameraSettings", panels).transform;
         var sliders = Go("TPSSliders", settings).transform;
@@ -61,7 +56,7 @@ public static partial class Scenes
         mode.AddOptions(Enum.GetNames<RCC_Camera.CameraMode>().ToList());
         Add<CameraSettings>(settings.gameObject, "_slidersFPS", sliders.gameObject, "_distanceSlider", Slider(sliders, "Distance", 1f, 5f),
             "_heightSlider", Slider(sliders, "Height", 0.5f, 3f), "_modeDropdown", mode);
-        Button(settings, "Back", () => Singleton<PanelViewQueue>.instance.Hide());
+        PanelBack(settings);
 
         foreach (var name in new[] { "Paint", "Wheels", "Suspension", "Numberplate", "CameraSettings" })
             Add<ButtonSound>(canvas.Find("Open" + name).gameObject);

@@ -38,7 +38,6 @@ public class AccountTests : System.IDisposable
         return watcher;
     }
 
-    static bool Shown(string name) => Fresh.Find<Transform>(name).gameObject.activeInHierarchy;
     static bool Active(string control) => Fresh.Find<Selectable>(control).interactable;
     static string PopUp => Fresh.Find<Text>("PopUpText").text;
 
@@ -82,21 +81,21 @@ public class AccountTests : System.IDisposable
     public void ConsentIsAskedOnceInitialisesAdsOnceAndReachesTheTracker()
     {
         Fresh.Game();
-        Assert.True(Shown("ConsentPanel"));
+        Assert.True(Fresh.Shown("ConsentPanel"));
         Assert.False(Appodeal.Initialized);
         Fresh.Click("Decline");
-        Assert.False(Shown("ConsentPanel"));
+        Assert.False(Fresh.Shown("ConsentPanel"));
         Assert.True(Appodeal.Initialized);
         Assert.False(Appodeal.HasConsent);
 
         Tracker.ConsentStatusChangeHandler();
-        Assert.True(Shown("ConsentPanel"));
+        Assert.True(Fresh.Shown("ConsentPanel"));
         Fresh.Click("Accept");
         Assert.False(Appodeal.HasConsent);
         Assert.True(Tracker.ConsentGranted);
 
         Restart();
-        Assert.False(Shown("ConsentPanel"));
+        Assert.False(Fresh.Shown("ConsentPanel"));
         Assert.True(Appodeal.HasConsent);
         Assert.True(Tracker.ConsentGranted);
     }
@@ -121,7 +120,7 @@ public class AccountTests : System.IDisposable
         PlayFabClientAPI.Offline = false;
         Fresh.Click("SetName");
         Engine.Step();
-        Assert.False(Shown("ChangeName"));
+        Assert.False(Fresh.Shown("ChangeName"));
         Assert.Equal("Racer", PlayFabController.UserTitleInfo.DisplayName);
 
         var watcher = Restart();
@@ -130,7 +129,7 @@ public class AccountTests : System.IDisposable
         Assert.Equal("name Racer", watcher.Seen.Last());
         Fresh.Click("SetName");
         Engine.Step(3);
-        Assert.True(Shown("ChangeName"));
+        Assert.True(Fresh.Shown("ChangeName"));
     }
 
     static void Fill(string user, string email, string password, string confirm)
@@ -149,8 +148,8 @@ public class AccountTests : System.IDisposable
         Fresh.Click("OpenRegister");
         Fill("racer", "racer@example.org", "secret1", "secret1");
         Assert.Equal("Your email is linked.", PopUp);
-        Assert.False(Shown("Info"));
-        Assert.False(Shown("Register"));
+        Assert.False(Fresh.Shown("Info"));
+        Assert.False(Fresh.Shown("Register"));
 
         Fresh.Click("OpenRegister");
         Assert.False(Active("Register") || Active("Username"));
@@ -188,7 +187,7 @@ public class AccountTests : System.IDisposable
         Fill("RACER", "r@example.org", "secret1", "secret1");
         Engine.Step();
         Assert.Equal("Username not available", PopUp);
-        Assert.False(Shown("Info"));
+        Assert.False(Fresh.Shown("Info"));
         Assert.False(PlayFabController.EmailConnect);
     }
 
@@ -230,15 +229,15 @@ public class AccountTests : System.IDisposable
         Fresh.Click("OpenDonate");
         Fresh.Click("BigPack");
         Engine.Step();
-        Assert.False(Shown("Donate") || Shown("ThankYouPopUp"));
+        Assert.False(Fresh.Shown("Donate") || Fresh.Shown("ThankYouPopUp"));
         Assert.Equal(10000, CoinsController.Coins);
 
         Store.Paid = true;
         Fresh.Click("OpenDonate");
         Fresh.Click("BigPack");
         Engine.Step();
-        Assert.True(Shown("ThankYouPopUp"));
-        Assert.False(Shown("Donate"));
+        Assert.True(Fresh.Shown("ThankYouPopUp"));
+        Assert.False(Fresh.Shown("Donate"));
         Assert.Equal(60000, CoinsController.Coins);
         Fresh.Click("OK");
         Fresh.Click("OpenDonate");

@@ -34,13 +34,6 @@ public class DecalTests
 
     static Button StickerBuy => Fresh.Find<Transform>("Stickers").Find("Buy").GetComponent<Button>();
 
-    static void Restart()
-    {
-        var folder = Engine.DataPath;
-        Engine.Quit();
-        Fresh.Game(folder);
-    }
-
     static string Gallery(string name, Texture2D image)
     {
         var path = Path.Combine(Engine.DataPath, name);
@@ -68,7 +61,7 @@ public class DecalTests
         Assert.Equal(decal, Car.CurrentDecal);
         Assert.Equal(new[] { car.GarageObj.ID }, decal.UsingCars);
         Assert.False(BuyOn);
-        Restart();
+        Fresh.Restart();
         Assert.Equal((decal.Path, 512), (Car.CurrentDecal.Path, Shown.width));
         Assert.Equal(2, DecalLoader.Decals.Count);
         Assert.Empty(Engine.Errors);
@@ -229,7 +222,7 @@ public class DecalTests
         Assert.Equal(MD5.HashData(File.ReadAllBytes(decal.Path)), decal.Hash);
         Assert.NotEqual(old, decal.Hash);
         Assert.Equal(Color.red, ((Texture2D)Shown).GetPixel(9, 9));
-        Restart();
+        Fresh.Restart();
         Assert.Equal(decal.Path, Car.CurrentDecal.Path);
         Assert.Empty(Engine.Errors);
     }

@@ -31,6 +31,15 @@ public static class Fresh
         return folder;
     }
 
+    /// <summary>The player quits, then starts the game again on the same data folder.</summary>
+    public static void Restart()
+    {
+        Engine.Quit();
+        Game(Engine.DataPath);
+    }
+
+    public static bool Shown(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
+
     public static void Reset()
     {
         var assemblies = new[] { typeof(CarController).Assembly, typeof(Engine).Assembly, typeof(Host).Assembly };

@@ -40,7 +40,6 @@ public class PlayTests
 
     static string Text(string name) => Find<Text>(name).text;
     static string Tmp(string name) => Find<TextMeshProUGUI>(name).text;
-    static bool Shown(string name) => Find<Transform>(name).gameObject.activeInHierarchy;
     static bool Selected(Transform button) => button.Find("Selected").gameObject.activeSelf;
     static Collider Col(string name) => Find<Collider>(name);
     static Color Hue(string name) => Find<Image>(name).color;

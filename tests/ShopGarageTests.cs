@@ -13,13 +13,6 @@ public class ShopGarageTests
     static bool On(string name) => Fresh.Find<Transform>(name).gameObject.activeSelf;
     static T C<T>() => GarageController.CurrentCar.GetController<T>();
 
-    static void Restart()
-    {
-        var folder = Engine.DataPath;
-        Engine.Quit();
-        Fresh.Game(folder);
-    }
-
     // From the Garage back to the Shop, the second car, Buy and Confirm.
     static void BuyCoupe()
     {
@@ -89,7 +82,7 @@ public class ShopGarageTests
         Assert.Equal((sedan, car, "Car_Sedan(Clone)"), (GarageController.CurrentObj, GarageController.CurrentCar, car.name));
         Assert.Equal(Color.green, C<ColorController>().GetColor(PartType.Chassis, 0));
         Assert.Single(Object.FindObjectsOfType<CarController>());
-        Restart();
+        Fresh.Restart();
         Assert.Equal(sedan.ID, GarageController.CurrentObj.ID);
     }
 
@@ -106,7 +99,7 @@ public class ShopGarageTests
         car.Save();
         GarageController.SaveGarage();
         var save = car.GarageObj.Save;
-        Restart();
+        Fresh.Restart();
         Assert.Equal(save, GarageController.CurrentCar.GetSave());
         Assert.Equal(Color.green, C<ColorController>().GetColor(PartType.Chassis, 1));
         Assert.Equal("Flames", C<DecalController>().CurrentDecal.Default.Name);
@@ -195,14 +188,14 @@ public class ShopGarageTests
         }
         GarageController.CurrentObj.Save = stream.ToArray();
         GarageController.SaveGarage();
-        Restart();
+        Fresh.Restart();
         var obj = GarageController.CurrentObj;
         Assert.Equal(Color.green, C<ColorController>().GetColor(PartType.Chassis, 0));
         Assert.Equal((2, 1, 7000), (C<WheelController>().CurrentWheel.ID, C<WheelController>().CurrentWheel.Size, (int)obj.SellPrice));
         Assert.Equal(1, obj.Save[0]);
         SaveConverter.ToServer(obj);
         Assert.Equal(3, obj.Save[0]);
-        Restart();
+        Fresh.Restart();
         Assert.Equal(Color.green, C<ColorController>().GetColor(PartType.Chassis, 0));
         Assert.Equal((2, 7000), (C<WheelController>().CurrentWheel.ID, (int)GarageController.CurrentObj.SellPrice));
     }

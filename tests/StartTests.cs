@@ -6,7 +6,7 @@ public class StartTests
     [Fact]
     public void FirstStartOpensTheShopWithTheFreeFirstCarAndAGarageOpensTheGarage()
     {
-        var folder = Fresh.Game();
+        Fresh.Game();
         Assert.Equal("Shop", Fresh.Scene);
         Assert.Equal("Sedan", Fresh.Find<Text>("CarName").text);
         Assert.Equal("FREE", Fresh.Find<Text>("Cost").text);
@@ -16,9 +16,7 @@ public class StartTests
         Fresh.Click("Confirm");
         UnityEngine.Engine.Wait(3);
         Assert.Equal("Garage", Fresh.Scene);
-        UnityEngine.Engine.Quit();
-
-        Fresh.Game(folder);
+        Fresh.Restart();
         Assert.Equal("Garage", Fresh.Scene);
         Assert.Equal("Car_Sedan", GarageController.CurrentCar.GarageObj.Prefab);
         Assert.Empty(UnityEngine.Engine.Errors);

@@ -10,16 +10,14 @@ using Xunit;
 public class TuningTests
 {
     static T F<T>(string name = null) where T : Component => Fresh.Find<T>(name);
-    static bool Shown(string name) => F<Transform>(name).gameObject.activeInHierarchy;
-    static string PopUp => Shown("PopUpWindow") ? F<Text>("PopUpText").text : "";
+    static string PopUp => Fresh.Shown("PopUpWindow") ? F<Text>("PopUpText").text : "";
     static WheelController Wheels => GarageController.CurrentCar.GetController<WheelController>();
     static Color Paint(PartType type) => GarageController.CurrentCar.GetController<ColorController>().GetColor(type, 0);
     static RCC_WheelCollider FrontLeft => GarageController.CurrentCar.GetCarController().FrontLeftWheelCollider;
 
     static void Restart()
     {
-        Engine.Quit();
-        Fresh.Game(Engine.DataPath);
+        Fresh.Restart();
         Fresh.Click("Tuning");
         Engine.Wait(1);
     }
@@ -77,11 +75,11 @@ public class TuningTests
         Fresh.Click("Save");
         Fresh.Click("Confirm");
         Assert.Equal(500, CoinsController.Coins);
-        Assert.True(Shown("NotEnough"));
+        Assert.True(Fresh.Shown("NotEnough"));
         Assert.Same(save, GarageController.CurrentObj.Save);
         Fresh.Click("Back");
         Assert.Equal(Color.red, Paint(PartType.Chassis));
-        Assert.False(Shown("Paint"));
+        Assert.False(Fresh.Shown("Paint"));
         Restart();
         Assert.Equal(Color.blue, Paint(PartType.Wheel));
     }
@@ -95,7 +93,7 @@ public class TuningTests
         Size(2, 1);
         Assert.StartsWith("Wheel_Rally", FrontLeft.installedWheel.name);
         Assert.Equal(0.33f, FrontLeft.radius, 3);
-        Assert.True(Shown("Buy") && !Shown("Install"));
+        Assert.True(Fresh.Shown("Buy") && !Fresh.Shown("Install"));
         Fresh.Click("Buy");
         Assert.Contains("$1,000", PopUp);
         Fresh.Click("Confirm");
@@ -118,7 +116,7 @@ public class TuningTests
         Fresh.Click("Buy");
         Fresh.Click("Confirm");
         Size(0, 0);
-        Assert.True(Shown("Install"));
+        Assert.True(Fresh.Shown("Install"));
         Fresh.Click("Buy");
         Assert.Equal("", PopUp);
         Assert.Equal(new Wheel(0, 0), Wheels.CurrentWheel);
@@ -153,7 +151,7 @@ public class TuningTests
         Assert.Contains("$1,000", PopUp);
         Fresh.Click("Confirm");
         Assert.Equal(9000, CoinsController.Coins);
-        Assert.False(Shown("Suspension"));
+        Assert.False(Fresh.Shown("Suspension"));
         Restart();
         Assert.Equal(0.3f, FrontLeft.suspensionDistance, 3);
     }
@@ -167,10 +165,10 @@ public class TuningTests
         Fresh.Set("RearDamp", "4000");
         Fresh.Click("Save");
         Fresh.Click("Confirm");
-        Assert.True(Shown("Suspension"));
+        Assert.True(Fresh.Shown("Suspension"));
         Fresh.Click("Back");
         Assert.Equal(2500f, GarageController.CurrentCar.GetCarController().RearRightWheelCollider.damper);
-        Assert.False(Shown("Suspension"));
+        Assert.False(Fresh.Shown("Suspension"));
 
         var suspension = GarageController.CurrentCar.GetController<SuspensionController>();
         suspension.SetParam(Axle.Front, AxleParameter.Camber, -3);
@@ -217,12 +215,12 @@ public class TuningTests
         Assert.Equal(new[] { "CameraDistance3", "CameraMode1" }, changes);
         Assert.Equal(3f, PlayerPrefs.GetFloat("CameraDistance"));
         Assert.Equal(RCC_Camera.CameraMode.FPS, CameraSettings.CameraMode);
-        Assert.False(Shown("Distance") || Shown("Height"));
+        Assert.False(Fresh.Shown("Distance") || Fresh.Shown("Height"));
         Fresh.Click("Back");
         Fresh.Click("OpenCameraSettings");
-        Assert.False(Shown("Distance"));
+        Assert.False(Fresh.Shown("Distance"));
         Fresh.Set("CameraMode", "TPS");
-        Assert.True(Shown("Distance"));
+        Assert.True(Fresh.Shown("Distance"));
     }
 
     [Fact]

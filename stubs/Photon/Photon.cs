@@ -329,18 +329,7 @@ public static class PhotonNetwork
             Debug.LogError("PhotonNetwork.Instantiate: no prefab at Resources/" + prefabName);
             return null;
         }
-        // A prefab that has its own PhotonView carries the data into the clone, so Awake sees it.
-        PhotonView view = prefab.GetComponent<PhotonView>();
-        object[] previous = view != null ? view.instantiationData : null;
-        if (view != null)
-        {
-            view.instantiationData = data;
-        }
         GameObject clone = UnityEngine.Object.Instantiate(prefab, position, rotation);
-        if (view != null)
-        {
-            view.instantiationData = previous;
-        }
         (clone.GetComponent<PhotonView>() ?? clone.AddComponent<PhotonView>()).instantiationData = data;
         return clone;
     }

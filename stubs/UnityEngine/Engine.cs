@@ -334,10 +334,8 @@ namespace UnityEngine
             clone.name = source.name + "(Clone)";
             foreach (var (from, to) in pairs)
                 CopyFields(from, to, map);
-            clone.transform.SetParentRaw(null);
             if (parent != null)
             {
-                var local = (clone.transform.localPosition, clone.transform.localRotation);
                 clone.transform.SetParentRaw(parent);
                 if (worldPositionStays)
                 {
