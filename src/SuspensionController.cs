@@ -19,47 +19,32 @@ public class SuspensionController : TuningSingelton<SuspensionController>, ITuni
             : new[] { Car.RearLeftWheelCollider, Car.RearRightWheelCollider };
     }
 
-    public float GetParam(Axle axle, AxleParameter param)
+    private static ref float Param(RCC_WheelCollider wheel, AxleParameter param)
     {
-        var wheel = GetWheels(axle)[0];
         switch (param)
         {
             case AxleParameter.Camber:
-                return wheel.camber;
+                return ref wheel.camber;
             case AxleParameter.Height:
-                return wheel.suspensionDistance;
+                return ref wheel.suspensionDistance;
             case AxleParameter.Force:
-                return wheel.spring;
+                return ref wheel.spring;
             case AxleParameter.Damp:
-                return wheel.damper;
+                return ref wheel.damper;
             default:
-                return wheel.offset;
+                return ref wheel.offset;
         }
+    }
+
+    public float GetParam(Axle axle, AxleParameter param)
+    {
+        return Param(GetWheels(axle)[0], param);
     }
 
     public void SetParam(Axle axle, AxleParameter param, float value)
     {
         foreach (var wheel in GetWheels(axle))
-        {
-            switch (param)
-            {
-                case AxleParameter.Camber:
-                    wheel.camber = value;
-                    break;
-                case AxleParameter.Height:
-                    wheel.suspensionDistance = value;
-                    break;
-                case AxleParameter.Force:
-                    wheel.spring = value;
-                    break;
-                case AxleParameter.Damp:
-                    wheel.damper = value;
-                    break;
-                default:
-                    wheel.offset = value;
-                    break;
-            }
-        }
+            Param(wheel, param) = value;
     }
 
     public void SetEnableConfig(byte saveVersion, byte[] data) => SetConfig(saveVersion, data);

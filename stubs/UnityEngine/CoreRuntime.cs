@@ -61,7 +61,6 @@ namespace UnityEngine
         private object _waitOn;
         private int _frame;
         private float _until;
-        private bool _realtime;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
@@ -73,7 +72,6 @@ namespace UnityEngine
         {
             _waitOn = instruction;
             _frame = Time.frameCount + (instruction is WaitForEndOfFrame ? 0 : 1);
-            _realtime = instruction is WaitForSecondsRealtime;
             _until = instruction is WaitForSeconds w ? Time.time + w.seconds
                 : instruction is WaitForSecondsRealtime r ? Time.unscaledTime + r.seconds : 0;
         }
@@ -85,7 +83,7 @@ namespace UnityEngine
             {
                 case WaitForSeconds _:
                 case WaitForSecondsRealtime _:
-                    return (_realtime ? Time.unscaledTime : Time.time) >= _until - 1e-4f;
+                    return (_waitOn is WaitForSecondsRealtime ? Time.unscaledTime : Time.time) >= _until - 1e-4f;
                 case Coroutine c:
                     return c.done || c.stopped;
                 case AsyncOperation op:
