@@ -35,7 +35,7 @@ public static class Host
         .SelectMany(r => r.GetComponentsInChildren<T>())
         .FirstOrDefault(c => c.gameObject.name == name && c.gameObject.activeInHierarchy);
 
-    /// <summary>One line of the touch screen: click NAME, set NAME VALUE, wait SECONDS.</summary>
+    /// <summary>One line of the touch screen: click NAME [N], set NAME VALUE, wait SECONDS.</summary>
     public static string Play(string line)
     {
         var parts = line.Trim().Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
@@ -48,9 +48,11 @@ public static class Host
                 return "";
             case "click":
                 var buttons = Engine.Roots.ToArray().SelectMany(r => r.GetComponentsInChildren<Button>()).Where(b => b.interactable).ToList();
-                // By name, else by the label on it (list elements share one name).
-                var button = buttons.LastOrDefault(b => b.gameObject.name == name) ?? buttons.LastOrDefault(b => b.GetComponentInChildren<Text>()?.text == name);
-                if (button == null) return "no active button " + name;
+                // By name, else by the label on it; list elements share one name, so N picks the N-th (from 1), else the last.
+                var named = buttons.Where(b => b.gameObject.name == name).ToList();
+                if (named.Count == 0) named = buttons.Where(b => b.GetComponentInChildren<Text>()?.text == name).ToList();
+                var button = value == "" ? named.LastOrDefault() : named.ElementAtOrDefault(int.Parse(value) - 1);
+                if (button == null) return "no active button " + name + " " + value;
                 button.Click();
                 break;
             case "set":
