@@ -175,7 +175,7 @@ public static class Assets
         RunButton = Build.Go("RunButton");
         Build.Add<Button>(RunButton);
         Build.Add<SingleRunButton>(RunButton, "_buttonImage", Build.Add<Image>(RunButton), "_name", Build.Text(RunButton.transform, "RunName"),
-            "_selectBorder", Build.Go("Selected", RunButton.transform));
+            "_selectBorder", Build.Go("Selected", RunButton.transform, false));
 
         RoomLine = Build.Go("RoomLine");
         Build.Add<Button>(RoomLine);

@@ -17,7 +17,6 @@ public static class Host
     {
         Directory.CreateDirectory(dataPath);
         Engine.DataPath = dataPath;
-        PlayFab.PlayFabClientAPI.RewardCoins = PriceController.CalculatePrice(Globals.GARAGE_REWARD_COINS);
         Assets.Register();
         Scenes.Register();
     }
@@ -52,7 +51,7 @@ public static class Host
                 var named = buttons.Where(b => b.gameObject.name == name).ToList();
                 if (named.Count == 0) named = buttons.Where(b => b.GetComponentInChildren<Text>()?.text == name).ToList();
                 var button = value == "" ? named.LastOrDefault() : named.ElementAtOrDefault(int.Parse(value) - 1);
-                if (button == null) return "no active button " + name + " " + value;
+                if (button == null) return ("no active button " + name + " " + value).TrimEnd();
                 button.Click();
                 break;
             case "set":

@@ -100,17 +100,13 @@ public static partial class Scenes
         Button(pause.transform, "Menu", hud, "Menu");
         var restart = Button(pause.transform, "Restart", hud, "Restart").gameObject;
 
-        // Result screens: coins, the double-reward offer, the player's leaderboard row.
+        // Result screens: coins and the double-reward offer.
         Text(complete.transform, "CompleteText", "Level complete");
         Coins(complete.transform);
         Button(complete.transform, "Menu", hud, "Menu");
         Button(duel.transform, "Menu", hud, "Menu");
         var reward = Button(complete.transform, "Reward", hud, "Reward").gameObject;
         Add<RewardButton>(reward, "_text", Tmp(reward.transform, "RewardText"), "_barFillImage", Bar(reward.transform, "RewardBar", 200));
-        var row = Go("ScoreRow", complete.transform);
-        Add<Image>(row);
-        Add<ScoreTableElement>(row, "_rank", Text(row.transform, "Rank"), "_name", Text(row.transform, "PlayerName"),
-            "_score", Text(row.transform, "PlayerScore"), "_greenColor", Color.green, "_blackColors", new[] { Color.black, Color.gray });
 
         // Countdown lights with their info box, and the hurry-up bar.
         var lights = Go("StartLight", c, false);

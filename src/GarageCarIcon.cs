@@ -42,6 +42,12 @@ public class GarageCarIcon : MonoBehaviour
 
     private void Select()
     {
+        // A car sold since the list was built (a broken save) is no longer offered.
+        if (!GarageController.Garage.Contains(_garageObj))
+        {
+            Destroy(gameObject);
+            return;
+        }
         GarageController.CurrentObj = _garageObj;
         CarSpawner.instance.Spawn(_garageObj);
         GarageController.SaveGarage();

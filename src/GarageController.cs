@@ -103,8 +103,9 @@ public class GarageController : MonoBehaviour
         if (!force && Garage.Count <= 1)
             return;
         var car = CurrentCar.GarageObj;
-        CoinsController.AddCoins(car.SellPrice);
-        Garage.Remove(car);
+        // Only a car still in the garage is paid for.
+        if (Garage.Remove(car))
+            CoinsController.AddCoins(car.SellPrice);
         ObscuredPrefs.DeleteKey(car.ID);
         Destroy(CurrentCar.gameObject);
         CurrentCar = null;

@@ -60,6 +60,8 @@ public static class PlayFabController
         CoinsController.Synchronization(newUser, () =>
         {
             AdController.CheckPlayerInventory();
+            // From now on the server keeps every change of the player's coins.
+            CoinsController.UpdateCoins += coins => CoinsController.Synchronization(true, null);
             SynchronizationEvent?.Invoke(false);
             AuthenticateComplete?.Invoke(true);
             PhotonNetwork.playerName = UserTitleInfo.DisplayName;

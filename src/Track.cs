@@ -95,9 +95,10 @@ public class Track : Singleton<Track>
                 return;
             _nextPoint = 0;
             _lap++;
-            TrackCanvas.instance.SetProgress(_lap, _laps);
             if (_lap >= _laps)
                 Finish(true);
+            else
+                TrackCanvas.instance.SetProgress(_lap, _laps);
             return;
         }
 

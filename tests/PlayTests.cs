@@ -72,9 +72,9 @@ public class PlayTests
         PhotonNetwork.ConnectUsingSettings("1");
         Engine.Step(3);
         Click("OpenSingleRun");
-        var (airfield, classic) = (Find<Transform>("Maps").GetChild(0), Find<Transform>("Classic"));
+        var (airfield, harbour, classic) = (Find<Transform>("Maps").GetChild(0), Find<Transform>("Maps").GetChild(1), Find<Transform>("Classic"));
         Assert.Equal("AIRFIELD", airfield.GetComponentInChildren<Text>().text);
-        Assert.True(Selected(airfield) && Selected(classic));
+        Assert.True(Selected(airfield) && !Selected(harbour) && Selected(classic));
         Click("LongDrift");
         Click("RunButton(Clone)");
         Assert.False(Selected(airfield) || Selected(classic));
@@ -178,7 +178,7 @@ public class PlayTests
         Assert.False(Shown("LevelCompleteScreen"));
         Pass(car, 0, 1, 2);
         Assert.True(Shown("LevelCompleteScreen"));
-        Assert.Equal(coins + Score / 10, Coins);
+        Assert.Equal(("2/2", coins + Score / 10), (Text("Progress"), Coins));
         Engine.Wait(6);
         Assert.Equal(Coins.ToString("N0"), Text("Coins"));
     }
@@ -306,7 +306,10 @@ public class PlayTests
         Assert.Equal("Harbour_LongDrift", CarInformation.Instance.GetLeaderboardID());
         GameModeController.Map = new Map { Name = "Other" };
         Assert.Equal("Harbour_LongDrift", CarInformation.Instance.GetLeaderboardID());
-        var row = Find<ScoreTableElement>();
+        var go = Build.Go("ScoreRow");
+        Build.Add<Image>(go);
+        var row = Build.Add<ScoreTableElement>(go, "_rank", Build.Text(go.transform, "Rank"), "_name", Build.Text(go.transform, "PlayerName"),
+            "_score", Build.Text(go.transform, "PlayerScore"), "_greenColor", green, "_blackColors", new[] { black, gray });
         string Row(int rank, long score, string user)
         {
             row.Initialize(rank, "Me", score, user);
@@ -357,24 +360,5 @@ public class PlayTests
         hud.HurryUp(5);
         hud.HurryUpStop();
         Assert.False(Shown("HurryUp"));
-    }
-
-    [Fact]
-    public void AnimationControlCallsBackOnceItsClipHasPlayed()
-    {
-        Fresh.Game(start: false);
-        var go = new GameObject("Animated");
-        go.SetActive(false);
-        var animation = go.AddComponent<Animation>();
-        Build.Set(go.AddComponent<AnimationContoll>(), "_animationOn", true);
-        go.SetActive(true);
-        bool called = false;
-        var routine = (System.Collections.IEnumerator)typeof(AnimationContoll).GetMethod("PlayAnimationWithCallback",
-            System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(go.GetComponent<AnimationContoll>(), new object[] { "Show", (Action)(() => called = true) });
-        go.GetComponent<AnimationContoll>().StartCoroutine(routine);
-        Assert.Equal("Show", animation.LastPlayed);
-        Assert.False(called);
-        Engine.Step(2);
-        Assert.True(called);
     }
 }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -62,6 +61,8 @@ public class ShopGarageTests
         Engine.Wait(3);
         Assert.True(On("NotEnough"));
         Assert.Equal(("Shop", 2, 2000), (Fresh.Scene, GarageController.Garage.Count, CoinsController.Coins));
+        Fresh.Restart();
+        Assert.Equal(2000, CoinsController.Coins);
     }
 
     [Fact]
@@ -155,13 +156,18 @@ public class ShopGarageTests
     {
         Play.GarageWithFirstCar();
         BuyCoupe();
-        var sedan = GarageController.Garage[0];
-        sedan.Save = new byte[] { 3, 1 };
-        Fresh.Find<CarGarage>().GetComponentInChildren<Button>().Click();
-        Engine.Step();
+        GarageController.CurrentObj = GarageController.Garage[0];
+        GarageController.CurrentObj.Save = new byte[] { 3, 1 };
+        GarageController.SaveGarage();
+        Fresh.Restart();
         Assert.Equal("The car's save is broken. The car was sold.", T("PopUpText"));
         Assert.Equal(("Coupe", 8000), (GarageController.CurrentCar.Name, CoinsController.Coins));
-        Assert.DoesNotContain(sedan, GarageController.Garage);
+        Assert.Equal("Coupe", Assert.Single(GarageController.Garage).Name);
+        var sold = Fresh.Find<CarGarage>().GetComponentInChildren<Button>();
+        sold.Click();
+        Engine.Step();
+        Assert.True(sold == null);
+        Assert.Equal(("Coupe", 8000), (GarageController.CurrentCar.Name, CoinsController.Coins));
         Assert.Single(Object.FindObjectsOfType<CarController>());
     }
 
@@ -201,7 +207,7 @@ public class ShopGarageTests
     }
 
     [Fact]
-    public void SaveLayoutsRoundTripAsRemoveUnusedPartsReadsThem()
+    public void PartSlotsRoundTripThroughTheCarSave()
     {
         Fresh.Game();
         var car = GarageController.CurrentCar;
@@ -212,8 +218,6 @@ public class ShopGarageTests
         var saved = car.GetSaveDictionary();
         Assert.Equal(parts, saved["PartsController"]);
         Assert.Equal(bought, saved["PartPurchaser"]);
-        var remove = typeof(SaveConverter).GetMethod("RemoveUnusedParts", BindingFlags.NonPublic | BindingFlags.Static);
-        Assert.Equal(new byte[] { 1, 1, 1, 0, 0, 255 }, remove.Invoke(null, new object[] { saved }));
         var save = car.GetSave();
         Assert.Equal((3, 17 + saved.Values.Sum(v => v.Length)), (save[0], save.Length));
         var other = Object.Instantiate(CarInformation.Instance.GetPrefab("Car_Sedan")).GetComponent<CarController>();

@@ -134,8 +134,6 @@ namespace PlayFab
         public static bool Offline;
         // Stand-in only: every ExecuteCloudScript call, in order.
         public static readonly List<ExecuteCloudScriptRequest> CloudScriptCalls = new List<ExecuteCloudScriptRequest>();
-        // Stand-in only: the reward the title's addReward script pays (title data the host sets).
-        public static int RewardCoins;
 
         private static string _playFabId;
 
@@ -296,13 +294,9 @@ namespace PlayFab
             CloudScriptCalls.Add(request);
             Request(true, (store, account) =>
             {
-                // The title's scripts the game calls, as their names say: keep the sent coins, add a reward.
-                account.VirtualCurrency.TryGetValue("CN", out int coins);
+                // The title's synchronizeCoins script keeps the coins sent; other scripts are only recorded.
                 if (request.FunctionName == "synchronizeCoins")
-                    coins = (int)request.FunctionParameter.GetType().GetProperty("someValue").GetValue(request.FunctionParameter);
-                else if (request.FunctionName == "addReward")
-                    coins += RewardCoins;
-                account.VirtualCurrency["CN"] = coins;
+                    account.VirtualCurrency["CN"] = (int)request.FunctionParameter.GetType().GetProperty("someValue").GetValue(request.FunctionParameter);
                 return new ExecuteCloudScriptResult { FunctionName = request.FunctionName };
             }, resultCallback, errorCallback);
         }
