@@ -35,6 +35,9 @@ public static partial class Scenes
             "_password", Field(reg, "Password", true), "_passwordConfirm", Field(reg, "PasswordConfirm", true));
         Set(register, "_registerButton", Button(reg, "Register", register, "EmailLogin"));
         Set(register, "_facebookButton", Button(reg, "Facebook", register, "FacebookLogin"));
+        // Their windows call the PlayFab service: the buttons need a login.
+        foreach (var open in new[] { "OpenChangeName", "OpenRegister" })
+            Add<PlayfabInteractable>(canvas.Find(open).gameObject);
 
         var shop = Window(canvas, "Donate", "Coins").transform;
         Add<DonateWindow>(shop.gameObject, "_videoReward", Tmp(shop, "VideoReward"), "_instagramReward", Tmp(shop, "InstagramReward"),

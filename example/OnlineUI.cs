@@ -23,18 +23,9 @@ public static partial class Scenes
 
         // The password window: its check against the room's password joins or refuses.
         var window = Go("PasswordWindow", p, false);
-        var password = Input(window.transform, "RoomPassword");
-        Button(window.transform, "Join", () =>
-        {
-            if (password.text != GameModeController.RoomPassword)
-            {
-                PopUpController.instance.ShowPopUp(ScriptLocalization.Get("ERROR"), ScriptLocalization.Get("PASSWORD_WRONG"));
-                return;
-            }
-            window.SetActive(false);
-            PhotonNetwork.JoinRoom(GameModeController.RoomName);
-        });
-        Button(window.transform, "Close", () => window.SetActive(false));
+        var passwordWindow = Add<RoomPasswordWindow>(window, "_passwordField", Input(window.transform, "RoomPassword"));
+        Button(window.transform, "Join", passwordWindow, "Join");
+        Button(window.transform, "Close", passwordWindow, "Close");
 
         // The room-create window: deposit for a Duel, else the players count.
         var create = Go("RoomCreate", p, false);

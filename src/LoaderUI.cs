@@ -39,10 +39,12 @@ public class LoaderUI : Singleton<LoaderUI>
     }
 
     /// <summary>
-    /// Waits while the room has fewer players than the mode needs (Duel: 2), then loads.
+    /// Opens the room to the lobby list and waits while it has fewer players than the mode needs
+    /// (Duel: 2), then loads.
     /// </summary>
     public void LoadSceneAndWaitOnline(string scene)
     {
+        PhotonNetwork.room.IsVisible = true;
         StartCoroutine(WaitPlayers(scene));
     }
 

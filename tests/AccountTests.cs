@@ -212,14 +212,18 @@ public class AccountTests : System.IDisposable
     }
 
     [Fact]
-    public void LoggedOutPlayersCannotBuyOrWatch()
+    public void LoggedOutPlayersCannotBuyWatchOrOpenTheAccountWindowsUntilALogin()
     {
         Play.GarageWithFirstCar();
         Restart(offline: true);
         Fresh.Click("Accept");
         Fresh.Click("OpenDonate");
         Engine.Wait(1);
-        Assert.DoesNotContain(new[] { "Video", "RemoveAD", "SmallPack", "BigPack" }, Active);
+        Assert.DoesNotContain(new[] { "Video", "RemoveAD", "SmallPack", "BigPack", "OpenChangeName", "OpenRegister" }, Active);
+        PlayFabClientAPI.Offline = false;
+        PlayFabController.Login(null, true);
+        Engine.Wait(1);
+        Assert.True(Active("OpenChangeName") && Active("OpenRegister"));
     }
 
     [Fact]

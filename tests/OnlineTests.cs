@@ -61,7 +61,7 @@ public class OnlineTests
     }
 
     [Fact]
-    public void ACreatedRoomCarriesItsSettingsAndItsMapLoadsOnceThePlayersAreIn()
+    public void ACreatedRoomCarriesItsSettingsIsListedAndItsMapLoadsOnceThePlayersAreIn()
     {
         Play.GarageWithFirstCar();
         PlayFabController.UpdateName("Rider", null);
@@ -70,11 +70,16 @@ public class OnlineTests
         Assert.Equal("Garage", Fresh.Scene);
         Assert.Equal("Waiting for players...", T("InfoText"));
         var p = PhotonNetwork.room.CustomProperties;
-        Assert.Equal(("Duel: Rider", "Harbour", "Duel", 5000, "pw", 2), ((string)p["displayname"], (string)p["map"], (string)p["mode"], (int)p["deposit"], (string)p["password"], PhotonNetwork.room.MaxPlayers));
+        Assert.Equal(("Duel: Rider", "Harbour", "Duel", 5000, "pw", 2, true), ((string)p["displayname"], (string)p["map"], (string)p["mode"], (int)p["deposit"], (string)p["password"], PhotonNetwork.room.MaxPlayers, PhotonNetwork.room.IsVisible));
         PhotonNetwork.AddRemotePlayer("Ann");
         Engine.Wait(1);
         Assert.Equal("Harbour", Fresh.Scene);
         Assert.True(GameModeController.Online);
+        Fresh.Click("Pause");
+        Fresh.Click("Menu");
+        Engine.Wait(1);
+        Open();
+        Assert.Equal(new[] { "Duel: Rider Harbour Duel 5,000 lock" }, Lines());
     }
 
     [Fact]
@@ -206,6 +211,8 @@ public class OnlineTests
         Assert.Equal(("Wrong password.", ClientState.JoinedLobby), (PopUp, State));
         Fresh.Set("RoomPassword", "pw");
         Fresh.Click("Join");
+        Engine.Wait(0.28f);
+        Assert.Equal(("Joining the room...", ClientState.Joining), (T("InfoText"), State));
         Engine.Wait(1);
         Assert.Equal(("Harbour", "r1"), (Fresh.Scene, PhotonNetwork.room.Name));
     }

@@ -80,7 +80,7 @@ public class RoomInfo
 // A room as the server keeps it; RoomInfo copies of it are what the lobby sees.
 public class Room : RoomInfo
 {
-    internal bool IsVisible = true;
+    public bool IsVisible { get; set; } = true;
     internal string[] LobbyKeys;
     internal readonly List<PhotonPlayer> Players = new List<PhotonPlayer>();
 }
