@@ -109,6 +109,9 @@ public static class Assets
             var model = Build.Go("Model" + n, go.transform);
             return Build.Add<RCC_WheelCollider>(go, "wheelModel", model.transform, "suspensionDistance", 0.2f, "spring", 35000f, "damper", 2500f);
         }).ToArray();
+        // Beside the chassis, so merging it leaves the plates whole.
+        foreach (var side in Enum.GetValues<NumberPlace.Side>())
+            Build.Add<NumberPlace>(Build.Go("NumberPlace" + side, car.transform), "PlaceSide", side);
         var icon = Build.Go("IconPoint", car.transform);
         Build.Add<CarProjecton>(Build.Go("Projection", car.transform));
         Build.Add<TextMeshPro>(Build.Go("Nickname", car.transform));
@@ -124,9 +127,18 @@ public static class Assets
         Build.Add<DecalController>(car, "_renderers", new Renderer[] { decalRenderer });
         Build.Add<WheelController>(car);
         Build.Add<SuspensionController>(car);
+        Build.Add<NumberController>(car, "_numberplate", Plate());
         Build.Add<DriftManager>(car);
         Build.Add<CarCrushController>(car);
         return car;
+    }
+
+    private static GameObject Plate()
+    {
+        var plate = Build.Go("Numberplate");
+        Build.Add<NumberplateObject>(plate, "_text", Build.Add<TextMeshPro>(Build.Go("Number", plate.transform)),
+            "_region", Build.Add<TextMeshPro>(Build.Go("Region", plate.transform)), "_renderer", Renderer(plate, Build.Material("Plate", Color.white)));
+        return plate;
     }
 
     private static GameObject Wheel(string name)

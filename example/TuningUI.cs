@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static Build;
@@ -39,16 +38,10 @@ public static partial class Scenes
         var numberplate = Panel(canvas, "Numberplate", panels).transform;
         var placeCamera = Add<NumberPlaceCamera>(Go("PlateCamera", numberplate), "_garageOrbitCamera", camera.GetComponent<GarageOrbitCamera>());
         Set(placeCamera, "_completePlaceButton", Button(numberplate, "Complete", placeCamera, "CompleteEdit").gameObject);
-        var plateGo = Go("Plate", numberplate);
-        var plate = Add<NumberplateObject>(plateGo, "_text", Add<TextMeshPro>(Go("Number", plateGo.transform)),
-            "_region", Add<TextMeshPro>(Go("Region", plateGo.transform)), "_renderer", Add<MeshRenderer>(plateGo));
-        plate.SetMaterials(new[] { Material("Plate", Color.white) });
-        var number = Input(numberplate, "PlateNumber");
-        var region = Input(numberplate, "PlateRegion");
-        number.onValueChanged.AddListener(_ => plate.SetNumber(number.text, region.text));
-        region.onValueChanged.AddListener(_ => plate.SetNumber(number.text, region.text));
-        Add<CUIColorPicker>(Go("PlateColor", numberplate)).SetOnValueChangeCallback(plate.SetTextColor);
-        PanelBack(numberplate);
+        var platePanel = Add<NumberplatePanel>(numberplate.gameObject, "_number", Input(numberplate, "PlateNumber"),
+            "_region", Input(numberplate, "PlateRegion"), "_colorPicker", Add<CUIColorPicker>(Go("PlateColor", numberplate)));
+        Button(numberplate, "Save", platePanel, "Save");
+        Button(numberplate, "Back", platePanel, "Back");
 
         var settings = Panel(canvas, "CameraSettings", panels).transform;
         var sliders = Go("TPSSliders", settings).transform;

@@ -46,11 +46,12 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
     }
 
     /// <summary>
-    /// A wheel that is not owned is never installed.
+    /// A wheel that is not owned is never installed; the owned instance is fitted, so its colours
+    /// come with it.
     /// </summary>
     public void Install(Wheel wheel) {
         if (!Purchased(wheel)) return;
-        CurrentWheel = wheel;
+        CurrentWheel = _purchasedWheel.First(w => w.Equals(wheel));
     }
 
     public void Refresh() {

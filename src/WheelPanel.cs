@@ -49,14 +49,16 @@ public class WheelPanel : Singleton<WheelPanel>
     }
 
     /// <summary>
-    /// Closing the open button on hide means no button is still enabled when the panel next
-    /// appears.
+    /// Closing the open button and going back to the fitted wheel on hide means no button is still
+    /// enabled and no choice is left to pay for when the panel next appears.
     /// </summary>
     private void OnHide()
     {
         if(_activeButton)
             _activeButton.DisableButton();
         _activeButton = null;
+        _activeWheel = TuningSingelton<WheelController>.instance.CurrentWheel;
+        buyButton.UpdateButton(_activeWheel);
     }
 
     /// <summary>

@@ -108,7 +108,7 @@ public class TuningTests
     }
 
     [Fact]
-    public void AnOwnedWheelInstallsFreeBackBringsTheFittedWheelBackAndUnpaidBuysNothing()
+    public void AnOwnedWheelInstallsFreeKeepsItsPaintBackLeavesNothingToBuyAndUnpaidBuysNothing()
     {
         Play.TuningWithFirstCar();
         Fresh.Click("OpenWheels");
@@ -126,6 +126,15 @@ public class TuningTests
         Fresh.Click("Back");
         Assert.Equal(new Wheel(0, 0), Wheels.ActiveWheel);
         Assert.StartsWith("Wheel_Stock", FrontLeft.installedWheel.name);
+        Fresh.Click("OpenWheels");
+        Assert.False(Fresh.Shown("Buy"));
+        Fresh.Click("Back");
+        Fresh.Click("OpenPaint");
+        Fresh.Click("Wheel");
+        Fresh.Set("ColorPicker", "#0000FF");
+        Fresh.Click("Save");
+        Fresh.Click("Confirm");
+        Fresh.Click("Back");
 
         Broke();
         Fresh.Click("OpenWheels");
@@ -134,6 +143,8 @@ public class TuningTests
         Fresh.Click("Confirm");
         Assert.False(Wheels.Purchased(new Wheel(1, 2)));
         Assert.Equal(new Wheel(0, 0), Wheels.CurrentWheel);
+        Restart();
+        Assert.Equal(Color.blue, Paint(PartType.Wheel));
     }
 
     [Fact]
@@ -183,23 +194,33 @@ public class TuningTests
     }
 
     [Fact]
-    public void NumberplateShowsItsTextAndColourAndLocksTheGarageCamera()
+    public void NumberplateShowsOnTheCarLocksTheGarageCameraAndSaveKeepsIt()
     {
         Play.TuningWithFirstCar();
         var camera = F<GarageOrbitCamera>();
         void Swipe() { Input.SetTouches(new Touch { deltaPosition = new Vector2(100, 0) }); Engine.Step(); }
+        string Plate() => F<TextMeshPro>("Number(TMP)").text + " " + F<TextMeshPro>("Region(TMP)").text;
         Fresh.Click("OpenNumberplate");
         Swipe();
         Assert.Equal(90f, camera._orbitX);
         Fresh.Set("PlateNumber", "A123");
         Fresh.Set("PlateRegion", "77");
         Fresh.Set("PlateColor", "#FF000080");
-        Assert.Equal("A123", F<TextMeshPro>("Number(TMP)").text);
-        Assert.Equal("77", F<TextMeshPro>("Region(TMP)").text);
+        Assert.Equal(2, GarageController.CurrentCar.GetComponentsInChildren<NumberplateObject>().Length);
+        Assert.Equal("A123 77", Plate());
         Assert.Equal(Color.red, F<NumberplateObject>().GetTextColor());
+        Fresh.Click("Save");
+        Fresh.Set("PlateNumber", "B456");
         Fresh.Click("Back");
+        Assert.Equal("A123 77", Plate());
         Swipe();
         Assert.Equal(92f, camera._orbitX, 3);
+        Fresh.Restart();
+        Assert.Equal("A123 77", Plate());
+        Fresh.Click("Tuning");
+        Engine.Wait(1);
+        Fresh.Click("OpenNumberplate");
+        Assert.Equal(("A123", Color.red), (F<InputField>("PlateNumber").text, F<CUIColorPicker>("PlateColor").Color));
     }
 
     [Fact]
