@@ -160,10 +160,14 @@ public static class Assets
 
         DecalButton = Build.Go("DecalButton");
         Build.Add<Button>(DecalButton);
-        Build.Add<Animation>(DecalButton);
-        Build.Add<DecalButton>(DecalButton, "_editButton", Build.Button(DecalButton.transform, "Edit"),
-            "_duplicateButton", Build.Button(DecalButton.transform, "Copy"), "_removeButton", Build.Button(DecalButton.transform, "Remove"),
-            "_exportButton", Build.Button(DecalButton.transform, "Export"), "_installButton", Build.Button(DecalButton.transform, "Install"),
+        // The element's clips show and hide its Edit, Copy, Remove and Export buttons, hidden until it is selected.
+        var actions = Build.Go("Actions", DecalButton.transform, false).transform;
+        var animation = Build.Add<Animation>(DecalButton);
+        animation.AddClip("DecalButtonEnable", "Actions", true);
+        animation.AddClip("DecalButtonDisable", "Actions", false);
+        Build.Add<DecalButton>(DecalButton, "_editButton", Build.Button(actions, "Edit"),
+            "_duplicateButton", Build.Button(actions, "Copy"), "_removeButton", Build.Button(actions, "Remove"),
+            "_exportButton", Build.Button(actions, "Export"), "_installButton", Build.Button(DecalButton.transform, "Install"),
             "_installCheck", Build.Go("Check", DecalButton.transform), "_decalImage", Build.Add<Image>(Build.Go("DecalImage", DecalButton.transform)),
             "_customDecalText", Build.Text(DecalButton.transform, "DecalText"), "_buttonImage", Build.Add<Image>(DecalButton));
 

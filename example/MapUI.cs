@@ -47,6 +47,7 @@ public static partial class Scenes
     static partial void MapScene(string map)
     {
         var orbit = Add<OrbitCamera>(Camera());
+        Add<ScreenshotGameCamera>(orbit.gameObject);
         Add<CarSpawner>(Go("Start"));
 
         // A loop of checkpoints (Harbour's is longer), a barrier beside each.

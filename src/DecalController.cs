@@ -82,9 +82,9 @@ public class DecalController : TuningSingelton<DecalController>, ITuning
         }
 
         CurrentDecal = decal;
-        // The preview becomes the applied texture; SetTexture(Decal) never destroys a custom
-        // preview equal to it.
-        _customTexture = _previewTexture;
+        // The preview becomes the applied texture (none for Clear, whose preview is not a decal's);
+        // SetTexture(Decal) never destroys a custom preview equal to it.
+        _customTexture = decal == null ? null : _previewTexture;
         DecalLoader.Save();
     }
 

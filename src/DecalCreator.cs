@@ -63,6 +63,8 @@ public class DecalCreator : Singleton<DecalCreator>
         _decalTexture.SetPixels(pix);
         _decalTexture.Apply();
         Save();
+        // The car shows the sticker canvas, so it gets a copy of the cleared decal too.
+        instance._inkCanvas.SetTexture(Instantiate(_decalTexture));
     }
 
     public static void RefreshDecal()

@@ -97,12 +97,14 @@ public class DecalCreatorPanel : MonoBehaviour
     public void BackClick()
     {
         RefreshClick();
+        TuningSingelton<DecalController>.instance.ReturnTexture();
         Singleton<PanelViewQueue>.instance.Hide();
     }
 
     public void RefreshClick()
     {
         DecalCreator.RefreshDecal();
+        _buyButton.interactable = false;
     }
     public void DeleteAll()
     {

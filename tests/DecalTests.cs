@@ -16,13 +16,8 @@ public class DecalTests
     static Decal Last => DecalLoader.Decals.Last();
     static Texture Shown => ((System.Collections.Generic.List<Material>)Build.Get(Car, "_decalMaterials"))[1].mainTexture;
 
-    // A tap on a decal list button (0 Clear, 1 Create, 2 Flames, then the player's), or on one of its child buttons.
-    static void Tap(int i, string child = null)
-    {
-        var b = Fresh.Find<Transform>("DecalList").GetChild(i);
-        (child == null ? b : b.Find(child)).GetComponent<Button>().Click();
-        Engine.Step();
-    }
+    // A tap on a decal list button (0 Clear, 1 Create, 2 Flames, then the player's).
+    static void Tap(int i) => Fresh.Click("DecalButton(Clone) " + (i + 1));
 
     // A touch that the host's physics places on the first collider under root.
     static void Touch(string root)
@@ -121,10 +116,15 @@ public class DecalTests
         Touch("DecalsCopy");
         Fresh.Click("Refresh");
         Assert.True((Texture2D)typeof(DecalCreator).GetField("editTexture2D", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null) == null);
+        Assert.False(buy.interactable);
         Fresh.Click("DeleteAll");
+        Assert.True(File.ReadAllBytes(file).All(b => b == 0));
+        Touch("DecalsCopy");
+        Fresh.Click("Buy");
         Assert.True(File.ReadAllBytes(file).All(b => b == 0));
         Fresh.Click("Back");
         Assert.False(On("Stickers") || car.GetRigidbody().isKinematic);
+        Assert.Same(DecalLoader.ClearDecal, Shown);
         Assert.Empty(Engine.Errors);
     }
 
@@ -137,6 +137,14 @@ public class DecalTests
         var shot = new Texture2D(2, 2);
         shot.LoadImage(File.ReadAllBytes(Path.Combine(Engine.DataPath, "Gallery", "RCD_Tech", "RCD_ScreenShot_1.png")));
         Assert.Equal((1920, 1080), (shot.width, shot.height));
+        Fresh.Click("Garage");
+        Engine.Wait(1);
+        Fresh.Click("OpenSingleRun");
+        Fresh.Click("Run");
+        Engine.Wait(1);
+        Input.PressKey(KeyCode.Q);
+        Engine.Step();
+        Assert.True(File.Exists(Path.Combine(Engine.DataPath, "Gallery", "RCD_Tech", "RCD_ScreenShot_2.png")));
     }
 
     [Fact]
@@ -151,24 +159,27 @@ public class DecalTests
         Fresh.Click("Buy");
         Fresh.Click("Confirm");
         var used = Last;
-        Tap(3, "Remove");
+        Tap(3);
+        Fresh.Click("Remove");
         Assert.Equal(("ERROR", "A car uses this livery."), (T("PopUpTitle"), T("PopUpText")));
         Fresh.Click("Cancel");
         Assert.True(File.Exists(used.Path));
-        Tap(3, "Copy");
+        Fresh.Click("Copy");
         Assert.True(On("DecalEditor"));
         Assert.NotEqual(used.Path, Last.Path);
         Assert.Equal(File.ReadAllBytes(used.Path), File.ReadAllBytes(Last.Path));
         Fresh.Click("Back");
         Fresh.Click("Confirm");
+        Tap(4);
         Fresh.Click("CLEAR");
         Fresh.Click("Buy");
         Fresh.Click("Confirm");
         Assert.Null(Car.CurrentDecal);
         Assert.Empty(used.UsingCars);
         Tap(3);
+        Assert.StartsWith("no active button Remove", Host.Play("click Remove"));
         Tap(3);
-        Tap(3, "Remove");
+        Fresh.Click("Remove");
         Assert.False(File.Exists(used.Path) || DecalLoader.Decals.Contains(used));
         Assert.Equal(4, Fresh.Find<Transform>("DecalList").childCount);
         File.Delete(Last.Path);
@@ -176,6 +187,10 @@ public class DecalTests
         Assert.Single(DecalLoader.Decals);
         Tap(3);
         Assert.Equal(3, Fresh.Find<Transform>("DecalList").childCount);
+        Tap(2);
+        Fresh.Click("Buy");
+        Fresh.Click("Confirm");
+        Assert.Equal((7000, "Flames"), (CoinsController.Coins, Car.CurrentDecal.Default.Name));
         Assert.Empty(Engine.Errors);
     }
 
@@ -184,7 +199,9 @@ public class DecalTests
     {
         Play.TuningWithFirstCar();
         Fresh.Click("OpenDecals");
-        Tap(2, "Export");
+        Tap(2);
+        Tap(2);
+        Fresh.Click("Export");
         Assert.Equal(("Export complete", "The livery was saved to the gallery."), (T("PopUpTitle"), T("PopUpText")));
         Assert.Single(Directory.GetFiles(Path.Combine(Engine.DataPath, "Gallery", "RCD Decals"), "Decal_*_1.png"));
         Gallery("small.png", Build.Texture(256, 256, Color.red));
@@ -215,7 +232,7 @@ public class DecalTests
         var decal = Last;
         var old = decal.Hash;
         Tap(3);
-        Tap(3, "Edit");
+        Fresh.Click("Edit");
         Fresh.Click("Save");
         Fresh.Click("Confirm");
         Assert.False(On("DecalEditor"));
@@ -239,7 +256,7 @@ public class DecalTests
         Assert.Contains("ERASE_ENABLE", paint.shaderKeywords);
         Touch("Decals_Meshes");
         Fresh.Click("Undo");
-        Assert.Equal("no active button Undo", Host.Play("click Undo"));
+        Assert.StartsWith("no active button Undo", Host.Play("click Undo"));
         Gallery("brush.png", Build.Texture(200, 100, Color.green));
         Fresh.Click("LoadBrush");
         Engine.Step();
