@@ -177,7 +177,7 @@ public class DecalTests
         Assert.Null(Car.CurrentDecal);
         Assert.Empty(used.UsingCars);
         Tap(3);
-        Assert.StartsWith("no active button Remove", Host.Play("click Remove"));
+        Assert.Equal("no active button Remove", Host.Play("click Remove"));
         Tap(3);
         Fresh.Click("Remove");
         Assert.False(File.Exists(used.Path) || DecalLoader.Decals.Contains(used));
@@ -256,7 +256,7 @@ public class DecalTests
         Assert.Contains("ERASE_ENABLE", paint.shaderKeywords);
         Touch("Decals_Meshes");
         Fresh.Click("Undo");
-        Assert.StartsWith("no active button Undo", Host.Play("click Undo"));
+        Assert.Equal("no active button Undo", Host.Play("click Undo"));
         Gallery("brush.png", Build.Texture(200, 100, Color.green));
         Fresh.Click("LoadBrush");
         Engine.Step();
