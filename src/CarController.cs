@@ -272,7 +272,7 @@ public class CarController : MonoBehaviour {
 						// controller untouched.
 						foreach (Controllers controller in (Controllers[])Enum.GetValues(typeof(Controllers))) {
 							string type = controller.ToString ();
-							short length = br.ReadInt16 ();
+							ushort length = br.ReadUInt16 ();
 							if (length > 0) {
 								byte[] itemSave = br.ReadBytes (length);
 								_save.Add (type, itemSave);

@@ -67,6 +67,7 @@ public class CoinsController
             return false;
         }
 
+        LastAdd = -amount;
         Coins -= amount;
 
         return true;

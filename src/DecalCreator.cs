@@ -85,6 +85,8 @@ public class DecalCreator : Singleton<DecalCreator>
     public void LoadLocalImage(Texture2D texture2D)
     {
         _loadedSticker = texture2D;
+        if(_currentSticker != null)
+            Destroy(_currentSticker);
         _currentSticker = RotateTexture(_loadedSticker, Rotate.None);
         previewImage.texture = _currentSticker;
     }
@@ -211,6 +213,8 @@ public class DecalCreator : Singleton<DecalCreator>
         else
             decal.SetPixels(new Color[decal.width*decal.height]);
         decal.Apply();
+        if (_decalTexture != null)
+            Destroy(_decalTexture);
         _decalTexture = decal;
         GarageController.CurrentCar.GetComponent<DecalController>().SetTexture(decal);
         // The car shows the sticker canvas, a copy of the decal that taps paint on.

@@ -76,8 +76,7 @@ public class NumberPlaceCamera : OrbitCamera
 
     public void StartPlace()
     {
-        // Sets None, the same state CompleteEdit sets.
-        editState = EditState.None;
+        editState = EditState.Place;
     }
 
 	[Space]

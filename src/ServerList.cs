@@ -134,6 +134,7 @@ public class ServerList : Photon.MonoBehaviour
     {
         Debug.Log("OnJoinedLobby, update rooms list.");
         UpdateRooms();
+        CancelInvoke("RefreshPlayersCount");
         InvokeRepeating("RefreshPlayersCount", 0, 5.0f);
         ConnectStateUpdate(State.Connected);
         EnableSelectable(true);

@@ -21,6 +21,6 @@ public class SmoothRotate : MonoBehaviour
 		{
 			_angle = 0f;
 		}
-		_transform.rotation = Quaternion.EulerAngles(new Vector3(0f, _angle, 0f));
+		_transform.rotation = Quaternion.Euler(new Vector3(0f, _angle, 0f));
 	}
 }

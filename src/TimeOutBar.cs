@@ -16,13 +16,20 @@ public class TimeOutBar : MonoBehaviour
 
     private Vector2 startWidth;
 
+    private void Awake()
+    {
+        // The full width is captured once, so that OnDisable can restore it.
+        startWidth = _barFillImage.sizeDelta;
+    }
+
     public void StartTimer(float seconds)
 	{
         gameObject.SetActive(true);
+        // A timer still running is replaced, not run alongside.
+        if(_coroutine != null)
+            StopCoroutine(_coroutine);
         _spanTicks = System.TimeSpan.FromSeconds(seconds).Ticks;
         _startTime = System.DateTime.UtcNow;
-        // The width is captured on every start so that OnDisable can restore it.
-        startWidth = _barFillImage.sizeDelta;
         // A 300-unit bar over 2 seconds (20,000,000 ticks) shrinks by 0.000015 units per tick.
         _oneTickWidth = startWidth.x / _spanTicks;
 		_coroutine = StartCoroutine(Timeout());

@@ -127,9 +127,9 @@ public class TrackCanvas : Singleton<TrackCanvas>
 
     public void SetProgress(int currentLap, int totalLaps)
     {
-        // currentLap is zero-based: lap 0 of 3 shows "1/3". A currentLap above totalLaps shows
-        // "3/3".
-        _progressData.text = (currentLap > totalLaps ? totalLaps : (currentLap + 1)) + "/" + totalLaps;
+        // currentLap is zero-based: lap 0 of 3 shows "1/3". A currentLap of totalLaps or more
+        // shows "3/3".
+        _progressData.text = (currentLap >= totalLaps ? totalLaps : (currentLap + 1)) + "/" + totalLaps;
     }
 
     public void SetProgress(float percent)

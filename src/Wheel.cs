@@ -80,7 +80,7 @@ public class Wheel : IEquatable<Wheel> {
     public void Paint(Color[] newcolor) {
         foreach(Renderer renderer in _wheelRenderers) {
             for(int i = 0; i < newcolor.Length; i++) {
-                Paint(i, newcolor[i]);
+                renderer.materials.Where(m => m.name.Contains("Paint")).ToArray()[i].color = newcolor[i];
             }
         }
     }

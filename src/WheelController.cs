@@ -113,15 +113,17 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
     private Texture2D aTexture;
     private Texture2D mgTexture;
     private Mesh wheelMesh;
+    private Material wheelMaterial;
 
     /// <summary>
-    /// aTexture is only set together with mgTexture and wheelMesh, so null means nothing was baked.
+    /// aTexture is only set together with mgTexture, wheelMesh and wheelMaterial, so null means nothing was baked.
     /// </summary>
     private void OnDestroy() {
         if (aTexture == null) return;
         DestroyImmediate(aTexture);
         DestroyImmediate(mgTexture);
         DestroyImmediate(wheelMesh);
+        DestroyImmediate(wheelMaterial);
     }
 
     /// <summary>
@@ -130,11 +132,12 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
     /// block. The tire material must exist and must have a _MetallicGlossMap.
     /// </summary>
     private void CreateMesh(GameObject obj) {
-        // Each bake replaces the textures and mesh of the previous one.
+        // Each bake replaces the textures, mesh and material of the previous one.
         if (aTexture != null) {
             DestroyImmediate(aTexture);
             DestroyImmediate(mgTexture);
             DestroyImmediate(wheelMesh);
+            DestroyImmediate(wheelMaterial);
         }
 
         var meshFilter = obj.GetComponentInChildren<MeshFilter>();
@@ -209,7 +212,7 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
         aTexture.Apply();
         mgTexture.Apply();
 
-        var mat = new Material(disk);
+        var mat = wheelMaterial = new Material(disk);
         if (GameSettings.Quality == 0) {
             if (SceneManager.GetActiveScene().name != "Shop")
                 mat.shader = Shader.Find("Bubblegum/Paint/Paint Vertex Lit");

@@ -353,6 +353,7 @@ public class PlayTests
         Engine.Step();
         Assert.True(Shown("HurryUp"));
         Assert.InRange(bar.sizeDelta.x, 1, 299);
+        hud.HurryUp(1);
         Thread.Sleep(1000);
         Engine.Step(2);
         Assert.False(Shown("HurryUp"));

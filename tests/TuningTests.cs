@@ -284,7 +284,7 @@ public class TuningTests
         var platform = F<SmoothRotate>().transform;
         var start = platform.eulerAngles.y;
         Engine.Wait(0.5f);
-        Assert.Equal(0.5f * Mathf.Rad2Deg, platform.eulerAngles.y - start, 0);
+        Assert.Equal(0.5f, platform.eulerAngles.y - start, 1);
         SceneManager.LoadScene("Harbour");
         Engine.Step();
         var other = Object.Instantiate(CarInformation.Instance.GetPrefab("Car_Sedan"));

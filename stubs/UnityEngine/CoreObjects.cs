@@ -354,5 +354,8 @@ namespace UnityEngine
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
             => Engine.invokes.Add(new Engine.Invocation(this, methodName, Time.time + time, repeatRate));
+
+        public void CancelInvoke(string methodName)
+            => Engine.invokes.RemoveAll(i => i.owner == this && i.method == methodName);
     }
 }

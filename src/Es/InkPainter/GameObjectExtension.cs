@@ -34,6 +34,7 @@ namespace Es.InkPainter
             if (inkCanvas == null)
             {
                 UnityEngine.Debug.LogError("Could not attach InkCanvas to GameObject.");
+                gameObject.SetActive(activeFlag);
                 return null;
             }
 

@@ -250,19 +250,21 @@ namespace Es.InkPainter
         /// </summary>
         void ReleaseRenderTexture()
         {
-            // A texture that is currently RenderTexture.active is not released. GetTexture leaves
-            // the paint texture active after a save.
+            // A texture that is currently RenderTexture.active is not released.
             if (RenderTexture.active != paintSet.paintMainTexture)
             {
                 if (paintSet.paintMainTexture != null && paintSet.paintMainTexture.IsCreated())
                 {
                     paintSet.paintMainTexture.Release();
+                    Destroy(paintSet.paintMainTexture);
                 }
             }
+            // Without its snapshot, undo is off.
             if (revertTexture != null)
             {
                 RenderTexture.ReleaseTemporary(revertTexture);
                 revertTexture = null;
+                revert = false;
             }
         }
 
@@ -457,7 +459,7 @@ namespace Es.InkPainter
         public bool Paint(Brush brush, RaycastHit hitInfo, Func<PaintSet, bool> materialSelector = null)
         {
             // RaycastHit.textureCoord is only filled for MeshColliders. A miss (null collider)
-            // returns false without logging.
+            // returns false without logging. Like PaintUVDirect, every exit clears eraseFlag.
             if (hitInfo.collider != null)
             {
                 if (hitInfo.collider is MeshCollider)
@@ -467,9 +469,11 @@ namespace Es.InkPainter
                 else
                 {
                     Debug.LogWarning("If you want to paint using a RaycastHit, need set MeshCollider for object.");
+                    eraseFlag = false;
                     return false;
                 }
             }
+            eraseFlag = false;
             return false;
         }
 
@@ -524,12 +528,14 @@ namespace Es.InkPainter
 
         Texture2D GetTexture(RenderTexture renderTexture)
         {
-            // ReadPixels reads from RenderTexture.active, so the target must be made active first.
-            // It stays active afterwards.
+            // ReadPixels reads from RenderTexture.active, so the target is made active first and
+            // the previous one restored afterwards.
             var texture = new Texture2D(renderTexture.width, renderTexture.height);
+            var previous = RenderTexture.active;
             RenderTexture.active = renderTexture;
             texture.ReadPixels(new Rect(0, 0, renderTexture.width, renderTexture.height), 0, 0);
             texture.Apply();
+            RenderTexture.active = previous;
             return texture;
         }
 
