@@ -51,10 +51,10 @@ public class RoomCreate : Photon.MonoBehaviour
 	private void Awake()
 	{
 		_map = CarInformation.Instance.Maps[0];
-		_nameField.text = ((_mode != GameMode.Duel) ? GetRandomName() : (ScriptLocalization.Get("MODE_DUEL") + ": " + PhotonNetwork.playerName));
-		_playersCountInput.onValueChanged += delegate(int id)
+		_nameField.text = _mode != GameMode.Duel ? GetRandomName() : ScriptLocalization.Get("MODE_DUEL") + ": " + PhotonNetwork.playerName;
+		_playersCountInput.onValueChanged += delegate(int count)
 		{
-			_playersCount = id;
+			_playersCount = count;
 		};
 		_depositInput.onValueChanged += delegate(int deposit)
 		{
@@ -72,7 +72,7 @@ public class RoomCreate : Photon.MonoBehaviour
 			_mode = Globals.OnlineModes[id];
 			_depositInput.transform.parent.gameObject.SetActive(_mode == GameMode.Duel);
 			_playersCountInput.transform.parent.gameObject.SetActive(_mode != GameMode.Duel);
-			_nameField.text = ((_mode != GameMode.Duel) ? GetRandomName() : (ScriptLocalization.Get("MODE_DUEL") + ": " + PhotonNetwork.playerName));
+			_nameField.text = _mode != GameMode.Duel ? GetRandomName() : ScriptLocalization.Get("MODE_DUEL") + ": " + PhotonNetwork.playerName;
 		});
 		list.Clear();
 		for (int j = 0; j < CarInformation.Instance.Maps.Length; j++)
@@ -89,26 +89,26 @@ public class RoomCreate : Photon.MonoBehaviour
 
 	public void Create()
 	{
-		string text = _nameField.text;
-		if (text == string.Empty)
+		string displayName = _nameField.text;
+		if (displayName == string.Empty)
 		{
 			PopUpController.instance.ShowPopUp(ScriptLocalization.Get("ERROR").ToUpper(), ScriptLocalization.Get("ROOM_NAME_EMPTY"));
 			return;
 		}
-		if (BadWords.Check(text))
+		if (BadWords.Check(displayName))
 		{
 			PopUpController.instance.ShowPopUp(ScriptLocalization.Get("ERROR").ToUpper(), ScriptLocalization.Get("ROOM_NAME_BADWORD"));
 			return;
 		}
-		string text2 = DateTime.UtcNow.ToString(CultureInfo.CurrentCulture) + text;
+		string roomName = DateTime.UtcNow.ToString(CultureInfo.CurrentCulture) + displayName;
 		byte[] hash;
-		using (MD5 mD = MD5.Create())
+		using (MD5 md5 = MD5.Create())
 		{
-			mD.Initialize();
-			mD.ComputeHash(Encoding.UTF8.GetBytes(text2));
-			hash = mD.Hash;
+			md5.Initialize();
+			md5.ComputeHash(Encoding.UTF8.GetBytes(roomName));
+			hash = md5.Hash;
 		}
-		text2 = Convert.ToBase64String(hash);
+		roomName = Convert.ToBase64String(hash);
 		if (_mode == GameMode.Duel && (int)_deposit > CoinsController.Coins)
 		{
 			PopUpController.instance.ShowPopUp(ScriptLocalization.Get("ERROR").ToUpper(), ScriptLocalization.Get("DEPOSIT_ERROR"));
@@ -117,18 +117,18 @@ public class RoomCreate : Photon.MonoBehaviour
 		GameModeController.Online = true;
 		GameModeController.Mode = _mode;
 		GameModeController.Map = _map;
-		GameModeController.Deposit = ((!((int)_deposit > Globals.MAX_DEPOSIT)) ? _deposit : ((ObscuredInt)Globals.MAX_DEPOSIT));
+		GameModeController.Deposit = (int)_deposit > Globals.MAX_DEPOSIT ? (ObscuredInt)Globals.MAX_DEPOSIT : _deposit;
 		RoomOptions roomOptions = new RoomOptions();
-		roomOptions.MaxPlayers = ((_mode != GameMode.Duel) ? ((byte)(int)_playersCount) : ((byte)2));
+		roomOptions.MaxPlayers = _mode != GameMode.Duel ? (byte)(int)_playersCount : (byte)2;
 		roomOptions.IsVisible = false;
 		roomOptions.PublishUserId = true;
 		roomOptions.CustomRoomProperties = new Hashtable();
-		roomOptions.CustomRoomProperties.Add("displayname", text);
+		roomOptions.CustomRoomProperties.Add("displayname", displayName);
 		roomOptions.CustomRoomProperties.Add("map", GameModeController.Map.Name);
 		roomOptions.CustomRoomProperties.Add("mode", GameModeController.Mode.ToString());
 		roomOptions.CustomRoomProperties.Add("deposit", (int)GameModeController.Deposit);
 		roomOptions.CustomRoomProperties.Add("password", _password.text);
-		roomOptions.CustomRoomPropertiesForLobby = new string[5]
+		roomOptions.CustomRoomPropertiesForLobby = new string[]
 		{
 			"map",
 			"mode",
@@ -136,7 +136,7 @@ public class RoomCreate : Photon.MonoBehaviour
 			"password",
 			"displayname"
 		};
-		PhotonNetwork.CreateRoom(text2, roomOptions, null);
+		PhotonNetwork.CreateRoom(roomName, roomOptions, null);
 		LoaderUI.instance.ShowInfo(ScriptLocalization.Get("ROOM_CREATE"));
 	}
 }

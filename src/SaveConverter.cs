@@ -60,9 +60,9 @@ public class SaveConverter
 	public static byte[] OldSave(GarageObj garageObj)
 	{
 		GameObject gameObject = UnityEngine.Object.Instantiate(CarInformation.Instance.GetPrefab(garageObj.Prefab), Vector3.one * 1000f, Quaternion.identity);
-		CarController component = gameObject.GetComponent<CarController>();
-		component.Load(garageObj, quiet: true);
-		byte[] save = component.GetSave();
+		CarController carController = gameObject.GetComponent<CarController>();
+		carController.Load(garageObj, quiet: true);
+		byte[] save = carController.GetSave();
 		garageObj.Save = save;
 		GarageController.SaveGarage();
 		UnityEngine.Object.Destroy(gameObject);
@@ -76,28 +76,28 @@ public class SaveConverter
 		MemoryStream memoryStream = new MemoryStream(save["PartPurchaser"]);
 		using (BinaryReader binaryReader = new BinaryReader(memoryStream))
 		{
-			byte b = binaryReader.ReadByte();
-			for (int i = 0; i < b; i++)
+			byte partCount = binaryReader.ReadByte();
+			for (int i = 0; i < partCount; i++)
 			{
 				byte key = binaryReader.ReadByte();
-				byte b2 = binaryReader.ReadByte();
-				Color[] array = new Color[b2];
-				for (int j = 0; j < b2; j++)
+				byte colorCount = binaryReader.ReadByte();
+				Color[] colors = new Color[colorCount];
+				for (int j = 0; j < colorCount; j++)
 				{
-					array[j] = new Color32(binaryReader.ReadByte(), binaryReader.ReadByte(), binaryReader.ReadByte(), byte.MaxValue);
+					colors[j] = new Color32(binaryReader.ReadByte(), binaryReader.ReadByte(), binaryReader.ReadByte(), byte.MaxValue);
 				}
-				dictionary.Add(key, array);
+				dictionary.Add(key, colors);
 			}
 		}
 		memoryStream.Close();
 		memoryStream = new MemoryStream(save["PartsController"]);
-		using (BinaryReader binaryReader2 = new BinaryReader(memoryStream))
+		using (BinaryReader binaryReader = new BinaryReader(memoryStream))
 		{
-			byte b3 = binaryReader2.ReadByte();
-			for (int k = 0; k < b3; k++)
+			byte partCount = binaryReader.ReadByte();
+			for (int k = 0; k < partCount; k++)
 			{
-				binaryReader2.ReadByte();
-				list.Add(binaryReader2.ReadByte());
+				binaryReader.ReadByte();
+				list.Add(binaryReader.ReadByte());
 			}
 		}
 		memoryStream.Close();
@@ -110,8 +110,7 @@ public class SaveConverter
 			{
 				binaryWriter.Write(item);
 				binaryWriter.Write((byte)dictionary[item].Length);
-				Color[] array2 = dictionary[item];
-				foreach (Color color in array2)
+				foreach (Color color in dictionary[item])
 				{
 					Tools.WriteColor(binaryWriter, color);
 				}
