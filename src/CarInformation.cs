@@ -40,8 +40,8 @@ public class CarInformation : ScriptableObject {
             .ToDictionary(split => Convert.ToInt32(split[0]), split => split[1]);
         Resources.UnloadAsset(asset);
         // Asset names in Cars must be unique and every asset must be a GameObject, or this throws.
-        foreach (var asset2 in Resources.LoadAll("Cars"))
-            _carDict.Add(asset2.name, (GameObject) asset2);
+        foreach (var carAsset in Resources.LoadAll("Cars"))
+            _carDict.Add(carAsset.name, (GameObject) carAsset);
     }
 
     /// <summary>

@@ -54,9 +54,9 @@ public class CarSpawner : Singleton<CarSpawner> {
     /// The ghost is not stored in CurrentCar and raises no CarCreated.
     /// </summary>
     public void SpawnGhost(GarageObj garageObj) {
-        var oldCar = Instantiate(CarInformation.Instance.GetPrefab(garageObj.Prefab), carSpawn.position,
+        var ghostCar = Instantiate(CarInformation.Instance.GetPrefab(garageObj.Prefab), carSpawn.position,
             Quaternion.identity);
-        var carController = oldCar.GetComponent<CarController>();
+        var carController = ghostCar.GetComponent<CarController>();
         carController.Load(garageObj, false);
     }
 

@@ -33,7 +33,7 @@ public class CoinsIndicator: MonoBehaviour
 		CoinsController.NoEnoughtsCoins -= NoEnoughtsCoins;
 	}
 
-	private void NoEnoughtsCoins(int obj)
+	private void NoEnoughtsCoins(int shortfall)
 	{
 		_noEnoughtPanel.SetActive(true);
 	}

@@ -78,9 +78,9 @@ public class DecalLoader
                     decal.Prefab = reader.ReadString();
                 }
 
-                var length2 = reader.ReadInt32();
+                var carCount = reader.ReadInt32();
 
-                for (int n = 0; n < length2; n++)
+                for (int n = 0; n < carCount; n++)
                 {
                     var carName = reader.ReadString();
 

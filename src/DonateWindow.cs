@@ -43,9 +43,9 @@ public class DonateWindow : MonoBehaviour
         // already owned.
         _removeADButton.interactable = !AdController.RemoveAD && PlayFabController.LoggedIn;
 
-        foreach (var item in _inappButtons)
+        foreach (var button in _inappButtons)
         {
-            item.interactable = PlayFabController.LoggedIn;
+            button.interactable = PlayFabController.LoggedIn;
         }
     }
 

@@ -22,7 +22,7 @@ public class DriftCanvas : MonoBehaviour
     private string _scoreHexColor;
     private string _factorHexColor;
     private bool driftNow = false;
-    private float sliderPercent = 0f;
+    private float sliderWidth = 0f;
 
     private void Awake()
     {
@@ -31,7 +31,7 @@ public class DriftCanvas : MonoBehaviour
         _factorHexColor = ColorUtility.ToHtmlStringRGB(_factorColor);
         SetGUIAlpha(0f);
         // The slider's starting width is stored as its full width.
-        sliderPercent = _distanceSlider.sizeDelta.x;
+        sliderWidth = _distanceSlider.sizeDelta.x;
 
         _distanceMetter.SetActive(false);
     }
@@ -65,7 +65,7 @@ public class DriftCanvas : MonoBehaviour
         // The bar counts from GREAT_DISTANCE upward and fills over one more GREAT_DISTANCE; at
         // twice that or beyond it is full, below it empty.
         distance -= Globals.GREAT_DISTANCE;
-        size.x = sliderPercent * Mathf.Clamp(distance, 0f, Globals.GREAT_DISTANCE) / Globals.GREAT_DISTANCE;
+        size.x = sliderWidth * Mathf.Clamp(distance, 0f, Globals.GREAT_DISTANCE) / Globals.GREAT_DISTANCE;
         _distanceSlider.sizeDelta = size;
     }
 

@@ -92,18 +92,18 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
             gameObjects.Add(Instantiate(gameObjects[0], Vector3.zero, Quaternion.identity));
         var j = 0;
         foreach (var wheelCollider in RCC_Car.allWheelColliders) {
-            var transform1 = gameObjects[j].transform;
-            transform1.parent = wheelCollider.wheelModel;
-            transform1.position = wheelCollider.wheelModel.position;
-            transform1.rotation = wheelCollider.wheelModel.rotation;
+            var wheelTransform = gameObjects[j].transform;
+            wheelTransform.parent = wheelCollider.wheelModel;
+            wheelTransform.position = wheelCollider.wheelModel.position;
+            wheelTransform.rotation = wheelCollider.wheelModel.rotation;
             // Wheels at positive local x are mirrored along x. After baking, y and z are reset to
             // 1.
-            transform1.localScale = new Vector3(
-                wheelCollider.wheelModel.localPosition.x > 0 ? transform1.localScale.x * -1 : transform1.localScale.x,
-                garage ? 1 : transform1.localScale.y,
-                garage ? 1 : transform1.localScale.z
+            wheelTransform.localScale = new Vector3(
+                wheelCollider.wheelModel.localPosition.x > 0 ? wheelTransform.localScale.x * -1 : wheelTransform.localScale.x,
+                garage ? 1 : wheelTransform.localScale.y,
+                garage ? 1 : wheelTransform.localScale.z
             );
-            wheelCollider.InstallWheel(transform1, colliderRadius);
+            wheelCollider.InstallWheel(wheelTransform, colliderRadius);
             j++;
         }
 
@@ -131,7 +131,7 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
     /// painted as a 2x2 block into a copy of the tire textures, and all its UVs point at that
     /// block. The tire material must exist and must have a _MetallicGlossMap.
     /// </summary>
-    private void CreateMesh(GameObject obj) {
+    private void CreateMesh(GameObject wheelObject) {
         // Each bake replaces the textures, mesh and material of the previous one.
         if (aTexture != null) {
             DestroyImmediate(aTexture);
@@ -140,8 +140,8 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
             DestroyImmediate(wheelMaterial);
         }
 
-        var meshFilter = obj.GetComponentInChildren<MeshFilter>();
-        var meshRenderer = obj.GetComponentInChildren<MeshRenderer>();
+        var meshFilter = wheelObject.GetComponentInChildren<MeshFilter>();
+        var meshRenderer = wheelObject.GetComponentInChildren<MeshRenderer>();
         var combine = new List<CombineInstance>();
 
         var materialTab = meshRenderer.sharedMaterials;
@@ -151,8 +151,8 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
             true);
         mgTexture = new Texture2D(dmg.width, dmg.height, dmg.format, true);
 
-        aTexture.name = obj.name + " (Albedo)";
-        mgTexture.name = obj.name + " (Metal and Gloss)";
+        aTexture.name = wheelObject.name + " (Albedo)";
+        mgTexture.name = wheelObject.name + " (Metal and Gloss)";
 
         Graphics.CopyTexture(disk.mainTexture, aTexture);
         Graphics.CopyTexture(dmg, mgTexture);
@@ -202,7 +202,7 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
             combine.Add(combi);
         }
 
-        wheelMesh = new Mesh {name = obj.name + "_(Final mesh)"};
+        wheelMesh = new Mesh {name = wheelObject.name + "_(Final mesh)"};
         // Merging the submeshes leaves one submesh, so the single material below covers the whole
         // mesh.
         wheelMesh.CombineMeshes(combine.ToArray(), true);
@@ -220,9 +220,9 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
 
         mat.SetTexture("_MainTex", aTexture);
         mat.SetTexture("_MetallicGlossMap", mgTexture);
-        obj.name += "_(Combined)";
-        obj.GetComponent<MeshFilter>().sharedMesh = wheelMesh;
-        obj.GetComponent<MeshRenderer>().materials = new[] {mat};
+        wheelObject.name += "_(Combined)";
+        wheelObject.GetComponent<MeshFilter>().sharedMesh = wheelMesh;
+        wheelObject.GetComponent<MeshRenderer>().materials = new[] {mat};
     }
 
     public void SetEnableConfig(byte saveVersion, byte[] data) {
@@ -267,7 +267,7 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
                 case 2:
                     var l = reader.ReadByte();
                     for (var i = 0; i < l; i++) {
-                        var decal = new Wheel(reader.ReadByte(), reader.ReadByte());
+                        var wheel = new Wheel(reader.ReadByte(), reader.ReadByte());
                         if (reader.ReadBoolean()) {
                             var count = reader.ReadByte();
                             var colors = new List<Color>();
@@ -276,10 +276,10 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
                                     reader.ReadByte(), reader.ReadByte(), 255));
                             }
 
-                            decal.materialsColors = colors.ToArray();
+                            wheel.materialsColors = colors.ToArray();
                         }
 
-                        _purchasedWheel.Add(decal);
+                        _purchasedWheel.Add(wheel);
                     }
 
                     var id2 = reader.ReadByte();
@@ -289,8 +289,8 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
                 default:
                     var lenght = reader.ReadByte();
                     for (var i = 0; i < lenght; i++) {
-                        var decal = new Wheel(reader.ReadByte(), reader.ReadByte());
-                        _purchasedWheel.Add(decal);
+                        var wheel = new Wheel(reader.ReadByte(), reader.ReadByte());
+                        _purchasedWheel.Add(wheel);
                     }
 
                     var id3 = reader.ReadByte();
@@ -324,9 +324,9 @@ public class WheelController : TuningSingelton<WheelController>, ITuning {
         byte[] value;
         using (var writer = new BinaryWriter(stream)) {
             writer.Write((byte) _purchasedWheel.Count);
-            foreach (var decal in _purchasedWheel) {
-                writer.Write((byte) decal.ID);
-                writer.Write(decal.Size);
+            foreach (var wheel in _purchasedWheel) {
+                writer.Write((byte) wheel.ID);
+                writer.Write(wheel.Size);
             }
 
             writer.Write((byte) CurrentWheel.ID);

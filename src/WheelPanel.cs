@@ -103,8 +103,8 @@ public class WheelPanel : Singleton<WheelPanel>
 
         if (!TuningSingelton<WheelController>.instance.Purchased(_activeWheel))
         {
-            string text = I2.Loc.ScriptLocalization.Get("WHEEL_BUY") + "\n<b>" + I2.Loc.ScriptLocalization.Get("COST").Replace("<price>", "$" + _cost.ToString("N0")) + "</b>";
-            PopUpController.instance.ShowPopUp(I2.Loc.ScriptLocalization.Get("CONFIRM").ToUpper(), text, null, Buy);
+            string message = I2.Loc.ScriptLocalization.Get("WHEEL_BUY") + "\n<b>" + I2.Loc.ScriptLocalization.Get("COST").Replace("<price>", "$" + _cost.ToString("N0")) + "</b>";
+            PopUpController.instance.ShowPopUp(I2.Loc.ScriptLocalization.Get("CONFIRM").ToUpper(), message, null, Buy);
         }
         else
         {
