@@ -116,7 +116,7 @@ public class ColorController : TuningSingelton<ColorController>, ITuning
                 }
                 return;
             default:
-                PartsControllerInstance.Active(partType).Pain(matId, color);
+                PartsControllerInstance.Active(partType).Paint(matId, color);
                 return;
         }
     }
@@ -188,7 +188,7 @@ public class ColorController : TuningSingelton<ColorController>, ITuning
 
                     if (part != null)
                     {
-                        part.Pain(colors);
+                        part.Paint(colors);
                         Debug.Log(part.gameObject.name);
                     }
                 }

@@ -16,12 +16,12 @@ public class Part : MonoBehaviour
         return GetComponentInChildren<Renderer>(true).materials.Where(m => m.name.Contains("Paint")).ToArray();
     }
 
-    public void Pain(int matId, Color color)
+    public void Paint(int matId, Color color)
     {
         GetMaterials()[matId].color = color;
     }
 
-    public void Pain(Color[] colors)
+    public void Paint(Color[] colors)
     {
         var materials = GetMaterials();
         for (int i = 0; i < colors.Length; i++)

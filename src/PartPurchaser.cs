@@ -42,7 +42,7 @@ public class PartPurchaser : ITuning
                 var colors = new Color[reader.ReadByte()];
                 for (int j = 0; j < colors.Length; j++)
                     colors[j] = new Color32(reader.ReadByte(), reader.ReadByte(), reader.ReadByte(), 255);
-                part.Pain(colors);
+                part.Paint(colors);
                 _purchased.Add(part);
             }
         }
