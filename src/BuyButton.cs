@@ -57,7 +57,7 @@ public class BuyButton : MonoBehaviour
     {
         gameObject.SetActive(true);
 
-        _buyObject.gameObject.SetActive(state == BuyButtonState.Buy);
+        _buyObject.SetActive(state == BuyButtonState.Buy);
         _installObject.SetActive(state == BuyButtonState.Install);
         _removeObject.SetActive(state == BuyButtonState.Remove);
     }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class ColorPicker : MonoBehaviour
@@ -41,32 +40,32 @@ public class ColorPicker : MonoBehaviour
 
 	private void Awake()
 	{
-		this._colorPicker.SetOnValueChangeCallback(new System.Action<Color>(this.ColorChange));
-		foreach (Button componentsInChild in this.typeButtonsParrent.GetComponentsInChildren<Button>())
+		this._colorPicker.SetOnValueChangeCallback(this.ColorChange);
+		foreach (Button button in this.typeButtonsParrent.GetComponentsInChildren<Button>())
 		{
 			// Each button under typeButtonsParrent must be named exactly as a PartType value;
 			// Enum.Parse throws otherwise, and a repeated name makes Add throw.
-			PartType type = (PartType)System.Enum.Parse(typeof(PartType), componentsInChild.name);
-			this.typeButtons.Add(type, componentsInChild.gameObject);
-			componentsInChild.onClick.AddListener((UnityAction)(() => this.SelectType(type)));
+			PartType type = (PartType)System.Enum.Parse(typeof(PartType), button.name);
+			this.typeButtons.Add(type, button.gameObject);
+			button.onClick.AddListener(() => this.SelectType(type));
 		}
 	}
 
 	private void CreateMaterialsButton()
 	{
 		foreach (ColorPattern colorPattern in this._materialButtonsList)
-			Object.Destroy((Object)colorPattern.gameObject);
+			Object.Destroy(colorPattern.gameObject);
 		this._materialButtonsList.Clear();
 		Color[] colors = TuningSingelton<ColorController>.instance.GetColors(this._selectedType);
 		for (int index = 0; index < colors.Length; ++index)
 		{
-			GameObject gameObject = Object.Instantiate<GameObject>(this._materialButtonPrefab, this._materialButtonsParrent);
+			GameObject buttonObject = Object.Instantiate<GameObject>(this._materialButtonPrefab, this._materialButtonsParrent);
 			// Copy of the loop index so each click handler keeps its own slot number.
 			int id = index;
-			ColorPattern component = gameObject.GetComponent<ColorPattern>();
-			component.Initialize(index, colors[index]);
-			gameObject.GetComponent<Button>().onClick.AddListener((UnityAction)(() => this.SelectMaterial(id)));
-			this._materialButtonsList.Add(component);
+			ColorPattern pattern = buttonObject.GetComponent<ColorPattern>();
+			pattern.Initialize(index, colors[index]);
+			buttonObject.GetComponent<Button>().onClick.AddListener(() => this.SelectMaterial(id));
+			this._materialButtonsList.Add(pattern);
 		}
 	}
 
@@ -108,8 +107,8 @@ public class ColorPicker : MonoBehaviour
 		// Chassis and wheels cost double the base paint price.
 		if (this._selectedType == PartType.Chassis || this._selectedType == PartType.Wheel)
 			this._cost *= 2;
-		string str = I2.Loc.ScriptLocalization.Get("COLOR_BUY") + "\n<b>" + I2.Loc.ScriptLocalization.Get("COST").Replace("<price>", "$" + this._cost.ToString("N0")) + "</b>";
-		PopUpController.instance.ShowPopUp(I2.Loc.ScriptLocalization.Get("CONFIRM").ToUpper(), str, (System.Action) null, new System.Action(this.Paint));
+		string message = I2.Loc.ScriptLocalization.Get("COLOR_BUY") + "\n<b>" + I2.Loc.ScriptLocalization.Get("COST").Replace("<price>", "$" + this._cost.ToString("N0")) + "</b>";
+		PopUpController.instance.ShowPopUp(I2.Loc.ScriptLocalization.Get("CONFIRM").ToUpper(), message, null, this.Paint);
 	}
 
 	private void Paint()

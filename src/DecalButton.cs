@@ -38,7 +38,7 @@ public class DecalButton : MonoBehaviour
                 if (_decal == null || !DecalLoader.Decals.Contains(_decal))
                 {
                     // Some issue with decals check buttons state - kostil
-                    Destroy(this.gameObject);
+                    Destroy(gameObject);
                     return;
                 }
             }

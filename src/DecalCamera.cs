@@ -308,13 +308,13 @@ public class DecalCamera : MonoBehaviour
     public void BackClick()
     {
         string info = ScriptLocalization.Get("DECALEDITOR_BACK");
-        PopUpController.instance.ShowPopUp(ScriptLocalization.Get("CONFIRM").ToUpper(), info, (System.Action)null, Back);
+        PopUpController.instance.ShowPopUp(ScriptLocalization.Get("CONFIRM").ToUpper(), info, null, Back);
     }
 
     public void SaveClick()
     {
         string info = ScriptLocalization.Get("DECALEDITOR_SAVE");
-        PopUpController.instance.ShowPopUp(ScriptLocalization.Get("CONFIRM").ToUpper(), info, (System.Action)null, Save);
+        PopUpController.instance.ShowPopUp(ScriptLocalization.Get("CONFIRM").ToUpper(), info, null, Save);
     }
 
     private void Back()

@@ -127,7 +127,7 @@ public class DecalController : TuningSingelton<DecalController>, ITuning
     public void SetTexture(Texture texture)
     {
         foreach (var material in _decalMaterials)
-            material.SetTexture((material.HasProperty("_CoverTex") ? "_CoverTex" : "_MainTex"), texture);
+            material.SetTexture(material.HasProperty("_CoverTex") ? "_CoverTex" : "_MainTex", texture);
     }
 
     public void SetTexture(Decal decal, bool purchased = false)

@@ -26,10 +26,10 @@ public class DecalCreatorPanel : MonoBehaviour
         // The picker only stores the colour. SetColor applies it to the sticker.
         _colorPicker.SetOnValueChangeCallback(delegate(Color newColor)
         {
-            this._stickerPaintColor = newColor;
+            _stickerPaintColor = newColor;
         });
         
-        DecalCreator.PlaceDecal += new Action(this.PlaceDecal);
+        DecalCreator.PlaceDecal += new Action(PlaceDecal);
         _decalCost = PriceController.CalculatePrice(Globals.DECAL_COST);
     }
 
@@ -37,7 +37,7 @@ public class DecalCreatorPanel : MonoBehaviour
     {
         // The event is static, so it must be removed here, or it keeps calling a destroyed panel.
         // A new delegate for the same method and target matches the one that was added.
-        DecalCreator.PlaceDecal -= new Action(this.PlaceDecal);
+        DecalCreator.PlaceDecal -= new Action(PlaceDecal);
     }
 
     private void PlaceDecal()

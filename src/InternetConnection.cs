@@ -18,19 +18,19 @@ public class InternetConnection : MonoBehaviour
 		{
 			return;
 		}
-		InternetConnection._instance.StartCoroutine(InternetConnection.CheckInternetConnection(next));
+		_instance.StartCoroutine(CheckInternetConnection(next));
 	}
 
 	private void Awake()
 	{
 		// A second copy destroys itself so the first instance stays in use.
-		if (InternetConnection._instance)
+		if (_instance)
 		{
-			UnityEngine.Object.Destroy(base.gameObject);
+			Destroy(gameObject);
 		}
 		else
 		{
-			InternetConnection._instance = this;
+			_instance = this;
 		}
 	}
 

@@ -22,6 +22,6 @@ public class NumberPlace : MonoBehaviour
     /// </summary>
     public bool Active()
     {
-        return base.gameObject.activeInHierarchy;
+        return gameObject.activeInHierarchy;
     }
 }

@@ -8,13 +8,13 @@ public class NumberplateObject : MonoBehaviour
 {
 	public void SetNumber(string text, string region)
 	{
-		this._text.text = text;
-		this._region.text = region;
+		_text.text = text;
+		_region.text = region;
 	}
 
 	public Renderer GetRenderer()
 	{
-		return this._renderer;
+		return _renderer;
 	}
 
 	private void Awake()
@@ -28,19 +28,19 @@ public class NumberplateObject : MonoBehaviour
 	{
 		// Alpha is forced to 1 so plate text is never transparent.
 		color.a = 1f;
-		this._text.color = color;
-		this._region.color = color;
+		_text.color = color;
+		_region.color = color;
 	}
 
 	public void SetMaterials(Material[] materials)
 	{
 		// Assigning Renderer.materials creates instance copies for this renderer.
-		this._renderer.materials = materials;
+		_renderer.materials = materials;
 	}
 
 	public Color GetTextColor()
 	{
-		return this._text.color;
+		return _text.color;
 	}
 
 	[SerializeField]

@@ -39,6 +39,6 @@ public abstract class PlayfabUIElement : MonoBehaviour
     {
         // Reports the current login state at Start, so elements created after login still get a
         // call.
-        this.AuthenticateComplete(PlayFabController.LoggedIn);
+        AuthenticateComplete(PlayFabController.LoggedIn);
     }
 }

@@ -6,7 +6,7 @@ public class ScreenshotGameCamera : MonoBehaviour
 
 	private void Awake()
 	{
-		_camera = base.gameObject.GetComponent<Camera>();
+		_camera = gameObject.GetComponent<Camera>();
 	}
 
 	private void Update()
@@ -24,14 +24,14 @@ public class ScreenshotGameCamera : MonoBehaviour
 		camera.targetTexture = renderTexture;
 		camera.Render();
 		RenderTexture.active = renderTexture;
-		Texture2D texture2D = new Texture2D(resolution.x, resolution.y, TextureFormat.ARGB32, mipChain: false);
-		texture2D.ReadPixels(new Rect(0f, 0f, resolution.x, resolution.y), 0, 0);
-		texture2D.Apply();
+		Texture2D screenshot = new Texture2D(resolution.x, resolution.y, TextureFormat.ARGB32, mipChain: false);
+		screenshot.ReadPixels(new Rect(0f, 0f, resolution.x, resolution.y), 0, 0);
+		screenshot.Apply();
 		camera.targetTexture = null;
 		RenderTexture.active = null;
-		NativeGallery.SaveImageToGallery(texture2D, "RCD_Tech", "RCD_ScreenShot_{0}.png");
+		NativeGallery.SaveImageToGallery(screenshot, "RCD_Tech", "RCD_ScreenShot_{0}.png");
 		UnityEngine.Object.Destroy(renderTexture);
-		UnityEngine.Object.Destroy(texture2D);
+		UnityEngine.Object.Destroy(screenshot);
 		UnityEngine.Debug.Log("Screnshot complete");
 	}
 }

@@ -38,7 +38,7 @@ public class SingleRunButton : MonoBehaviour
 
     public void Initialize(object id, Action<SingleRunButton> onClick)
     {
-        this.obj = id;
+        obj = id;
         GetComponent<Button>().onClick.AddListener(() =>
         {
             onClick(this);

@@ -11,7 +11,7 @@ public class SmoothRotate : MonoBehaviour
 
 	private void Awake()
 	{
-		_transform = base.gameObject.transform;
+		_transform = gameObject.transform;
 	}
 
 	private void LateUpdate()

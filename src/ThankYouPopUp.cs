@@ -29,6 +29,6 @@ public class ThankYouPopUp : Singleton<ThankYouPopUp>
 
 	public void ThankYou()
 	{
-		_popup.SetActive(value: true);
+		_popup.SetActive(true);
 	}
 }

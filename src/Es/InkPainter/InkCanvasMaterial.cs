@@ -319,7 +319,7 @@ namespace Es.InkPainter
         Brush GetEraser(Brush brush, PaintSet paintSet, Vector2 uv, bool useMainPaint)
         {
             // Works on a clone so the caller's brush is left unchanged.
-            Brush eraseBrush = (brush.Clone()) as Brush;
+            Brush eraseBrush = brush.Clone() as Brush;
 
             eraseBrush.Color = new Color(0, 0, 0, 0);
 
@@ -382,7 +382,7 @@ namespace Es.InkPainter
             }
             // Without a brush texture or a live paint texture, nothing is drawn, yet the method
             // still returns true.
-            bool useMainPaint = (brush.BrushTexture != null && paintSet.paintMainTexture != null && paintSet.paintMainTexture.IsCreated());
+            bool useMainPaint = brush.BrushTexture != null && paintSet.paintMainTexture != null && paintSet.paintMainTexture.IsCreated();
 
             //ブラシが消しゴムかどうか
             if (eraseFlag)
