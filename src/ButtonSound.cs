@@ -7,7 +7,7 @@ public class ButtonSound : MonoBehaviour
     void Awake()
     {
         // Requires the MusicController singleton to exist before this Awake runs.
-        GetComponent<UnityEngine.UI.Button>().onClick.AddListener(Singleton<MusicController>.instance.ClickPlay);
+        GetComponent<UnityEngine.UI.Button>().onClick.AddListener(MusicController.instance.ClickPlay);
     }
 
 }

@@ -15,7 +15,7 @@ public class CarCrushController : MonoBehaviour {
 	/// Without a Track the defaults stay: limit 3 and crashes enabled. Freeride turns crashes off.
 	/// </summary>
 	private void Start() {
-		if (!Singleton<Track>.instance)
+		if (!Track.instance)
 			return;
 		switch (GameModeController.Mode) {
 			case GameMode.Classic:
@@ -49,13 +49,13 @@ public class CarCrushController : MonoBehaviour {
 		if (other.contacts.Length >= 1)
 			if (other.relativeVelocity.magnitude > _energyLimit) {
 				++_currentCrushCount;
-				Singleton<TrackCanvas>.instance.Crash(_currentCrushCount, _crushCount);
+				TrackCanvas.instance.Crash(_currentCrushCount, _crushCount);
 				StartCoroutine (Wait());
 			}
 		if (_currentCrushCount < _crushCount)
 			return;
 		_canCrush = false;
-		if (Singleton<Track>.instance.Crush != null)
-			Singleton<Track>.instance.Crush();
+		if (Track.instance.Crush != null)
+			Track.instance.Crush();
 	}
 }

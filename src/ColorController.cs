@@ -90,7 +90,7 @@ public class ColorController : TuningSingelton<ColorController>, ITuning
         switch (partType)
         {
             case PartType.Wheel:
-                TuningSingelton<WheelController>.instance.ActiveWheel.Paint(matId, color);
+                WheelController.instance.ActiveWheel.Paint(matId, color);
                 return;
             case PartType.Chassis:
                 {
@@ -126,7 +126,7 @@ public class ColorController : TuningSingelton<ColorController>, ITuning
         switch (partType)
         {
             case PartType.Wheel:
-                return TuningSingelton<WheelController>.instance.ActiveWheel.GetMaterials().ToArray();
+                return WheelController.instance.ActiveWheel.GetMaterials().ToArray();
             case PartType.Chassis:
                 return GetChassisRenderer().sharedMaterials.Where(m => m.name.Contains("Paint")).ToArray();
             default:

@@ -28,14 +28,14 @@ public class ColorPicker : MonoBehaviour
 		this.SelectType(PartType.Chassis);
 		// A part counts only if it is not chassis-coloured or is not a stock part; chassis and
 		// wheels are always added.
-		List<PartType> paintableTypes = TuningSingelton<PartsController>.instance.GetActive()
+		List<PartType> paintableTypes = PartsController.instance.GetActive()
 			.Where(p => !p.ChassisColor || (p.ChassisColor && !p.stockPart))
 			.Select(p => p.Type).ToList();
 		paintableTypes.Add(PartType.Chassis);
 		paintableTypes.Add(PartType.Wheel);
 		foreach (KeyValuePair<PartType, GameObject> pair in this.typeButtons)
 			pair.Value.SetActive(paintableTypes.Contains(pair.Key)
-				&& TuningSingelton<ColorController>.instance.GetColors(pair.Key).Length > 0);
+				&& ColorController.instance.GetColors(pair.Key).Length > 0);
 	}
 
 	private void Awake()
@@ -56,7 +56,7 @@ public class ColorPicker : MonoBehaviour
 		foreach (ColorPattern colorPattern in this._materialButtonsList)
 			Object.Destroy(colorPattern.gameObject);
 		this._materialButtonsList.Clear();
-		Color[] colors = TuningSingelton<ColorController>.instance.GetColors(this._selectedType);
+		Color[] colors = ColorController.instance.GetColors(this._selectedType);
 		for (int index = 0; index < colors.Length; ++index)
 		{
 			GameObject buttonObject = Object.Instantiate<GameObject>(this._materialButtonPrefab, this._materialButtonsParrent);
@@ -87,13 +87,13 @@ public class ColorPicker : MonoBehaviour
 		// Reloading first drops any unpaid preview left on the previous slot.
 		this.RefreshCar();
 		this._matID = id;
-		this._colorPicker.Color = TuningSingelton<ColorController>.instance.GetColors(this._selectedType)[id];
+		this._colorPicker.Color = ColorController.instance.GetColors(this._selectedType)[id];
 		this._saveButton.interactable = false;
 	}
 
 	private void ColorChange(Color color)
 	{
-		TuningSingelton<ColorController>.instance.Paint(this._selectedType, this._matID, color);
+		ColorController.instance.Paint(this._selectedType, this._matID, color);
 		this._saveButton.interactable = true;
 	}
 
@@ -101,7 +101,7 @@ public class ColorPicker : MonoBehaviour
 	{
 		// Button colours only change after payment, so a match means the previewed colour is
 		// already saved and nothing is charged.
-		if (TuningSingelton<ColorController>.instance.GetColor(this._selectedType, this._matID) == this._materialButtonsList[_matID].color)
+		if (ColorController.instance.GetColor(this._selectedType, this._matID) == this._materialButtonsList[_matID].color)
 			return;
 		this._cost = PriceController.CalculatePrice(Globals.PAINT_COST);
 		// Chassis and wheels cost double the base paint price.
@@ -116,13 +116,13 @@ public class ColorPicker : MonoBehaviour
 		// On failed payment nothing is saved; the preview stays until RefreshCar runs.
 		if (!CoinsController.SubtractCoins(this._cost, true, false))
 			return;
-		GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Coins", this._cost, "Color", this._selectedType.ToString() + "-" + TuningSingelton<ColorController>.instance.GetMaterialName(this._selectedType, this._matID));
+		GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Coins", this._cost, "Color", this._selectedType.ToString() + "-" + ColorController.instance.GetMaterialName(this._selectedType, this._matID));
 		if (this._selectedType == PartType.Wheel)
-			TuningSingelton<WheelController>.instance.ActiveWheel.Save();
+			WheelController.instance.ActiveWheel.Save();
 		GarageController.CurrentCar.Save(typeof(ColorController), typeof(WheelController), typeof(PartPurchaser));
 		GarageController.UpdateCarIcon();
 		// Keeps the button at the saved colour so the check in PaintClick compares against it.
-		this.UpdateColor(this._matID, TuningSingelton<ColorController>.instance.GetColor(this._selectedType, this._matID));
+		this.UpdateColor(this._matID, ColorController.instance.GetColor(this._selectedType, this._matID));
 		this._saveButton.interactable = false;
 	}
 
@@ -130,13 +130,13 @@ public class ColorPicker : MonoBehaviour
 	{
 		// Leaving without paying restores the saved colours.
 		this.RefreshCar();
-		Singleton<PanelViewQueue>.instance.Hide();
+		PanelViewQueue.instance.Hide();
 	}
 
 	private void RefreshCar()
 	{
 		GarageController.CurrentCar.Reload(typeof(ColorController));
 		GarageController.CurrentCar.Reload(typeof(PartPurchaser));
-		TuningSingelton<WheelController>.instance.ActiveWheel.Reload();
+		WheelController.instance.ActiveWheel.Reload();
 	}
 }

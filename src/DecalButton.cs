@@ -48,17 +48,17 @@ public class DecalButton : MonoBehaviour
                 case ButtonType.Install:
                     // Clicking the already installed decal only marks this button active; any
                     // other decal is installed.
-                    if (Singleton<DecalPanel>.instance.GetActiveDecal() == _decal) 
-                        Singleton<DecalPanel>.instance.ActiveButton(this);
+                    if (DecalPanel.instance.GetActiveDecal() == _decal) 
+                        DecalPanel.instance.ActiveButton(this);
                     else 
-                        Singleton<DecalPanel>.instance.Install(_decal);
+                        DecalPanel.instance.Install(_decal);
                     break;
                 case ButtonType.Empty:
                     // Installing null is how the Clear button removes the current decal.
-                    Singleton<DecalPanel>.instance.Install(null);
+                    DecalPanel.instance.Install(null);
                     break;
                 case ButtonType.Create:
-                    Singleton<DecalPanel>.instance.Create();
+                    DecalPanel.instance.Create();
                     break;
                 default:
                     break;
@@ -105,22 +105,22 @@ public class DecalButton : MonoBehaviour
                 // same button stacks duplicate handlers.
                 _removeButton.onClick.AddListener(delegate
                 {
-                    Singleton<DecalPanel>.instance.Remove(_decal);
+                    DecalPanel.instance.Remove(_decal);
                 });
                 _editButton.onClick.AddListener(delegate
                 {
-                    Singleton<DecalPanel>.instance.Edit(_decal);
+                    DecalPanel.instance.Edit(_decal);
                 });
             }
 
             _duplicateButton.onClick.AddListener(delegate
             {
-                Singleton<DecalPanel>.instance.Copy(_decal);
+                DecalPanel.instance.Copy(_decal);
             });
             _exportButton.onClick.AddListener(delegate
             {
-                Singleton<DecalPanel>.instance.Export(_decal);
-                Singleton<DecalPanel>.instance.ActiveButton(null);
+                DecalPanel.instance.Export(_decal);
+                DecalPanel.instance.ActiveButton(null);
             });
         }
     }
@@ -129,8 +129,8 @@ public class DecalButton : MonoBehaviour
     {
         // The check mark shows on the button whose decal is current, never on Create; when no
         // decal is current, the Clear button (null decal) gets it.
-        _installCheck.SetActive(_decal == TuningSingelton<DecalController>.instance.CurrentDecal && _type != ButtonType.Create);
+        _installCheck.SetActive(_decal == DecalController.instance.CurrentDecal && _type != ButtonType.Create);
         // The install button is disabled for the decal already in use.
-        _installButton.interactable = _decal != TuningSingelton<DecalController>.instance.CurrentDecal;
+        _installButton.interactable = _decal != DecalController.instance.CurrentDecal;
     }
 }

@@ -86,7 +86,7 @@ public class DecalCamera : MonoBehaviour
     /// </summary>
     private void OnEnable()
     {
-        TuningSingelton<DecalController>.instance.EditMode(true);
+        DecalController.instance.EditMode(true);
 
         _cameraMoveToggle.isOn = false;
         _garageOrbitCamera.EnableCameraMove = false;
@@ -103,7 +103,7 @@ public class DecalCamera : MonoBehaviour
     private void DisableEdit()
     {
         _garageOrbitCamera.EnableCameraMove = true;
-        TuningSingelton<DecalController>.instance.EditMode(false);
+        DecalController.instance.EditMode(false);
     }
 
     private void OnDestroy()
@@ -321,16 +321,16 @@ public class DecalCamera : MonoBehaviour
     {
         // Back restores the texture through DecalController.ReturnTexture, while Save keeps the
         // painted result with _inkCanvas.Save.
-        TuningSingelton<DecalController>.instance.ReturnTexture();
+        DecalController.instance.ReturnTexture();
         DisableEdit();
-        Singleton<PanelViewQueue>.instance.Hide();
+        PanelViewQueue.instance.Hide();
     }
 
     private void Save()
     {
         _inkCanvas.Save();
         DisableEdit();
-        Singleton<PanelViewQueue>.instance.Hide();
+        PanelViewQueue.instance.Hide();
     }
 
     public void UseBrushColor(bool use)

@@ -97,8 +97,8 @@ public class DecalCreatorPanel : MonoBehaviour
     public void BackClick()
     {
         RefreshClick();
-        TuningSingelton<DecalController>.instance.ReturnTexture();
-        Singleton<PanelViewQueue>.instance.Hide();
+        DecalController.instance.ReturnTexture();
+        PanelViewQueue.instance.Hide();
     }
 
     public void RefreshClick()

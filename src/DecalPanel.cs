@@ -65,7 +65,7 @@ public class DecalPanel : Singleton<DecalPanel>
         // later.
         _activeButton = null;
 
-        _activeDecal = TuningSingelton<DecalController>.instance.CurrentDecal;
+        _activeDecal = DecalController.instance.CurrentDecal;
 
         // The Empty and Create buttons always come first, ahead of every loaded decal.
         CreateDecalButton(DecalButton.ButtonType.Empty);
@@ -125,11 +125,11 @@ public class DecalPanel : Singleton<DecalPanel>
 
         if (decal == null)
         {
-            TuningSingelton<DecalController>.instance.SetTexture(DecalLoader.ClearDecal);
+            DecalController.instance.SetTexture(DecalLoader.ClearDecal);
         }
         else
         {
-            TuningSingelton<DecalController>.instance.SetTexture(decal, false);
+            DecalController.instance.SetTexture(decal, false);
         }
         
         _buyButton.UpdateButton(decal);
@@ -207,7 +207,7 @@ public class DecalPanel : Singleton<DecalPanel>
     {
         ActiveButton(null);
         _inkCanvas.SetDecal(decal);
-        Singleton<PanelViewQueue>.instance.Show("DecalEditor");
+        PanelViewQueue.instance.Show("DecalEditor");
     }
 
     public void Copy(Decal decal)
@@ -225,7 +225,7 @@ public class DecalPanel : Singleton<DecalPanel>
 
         RecreateButtons();
         _inkCanvas.SetDecal(copy);
-        Singleton<PanelViewQueue>.instance.Show("DecalEditor");
+        PanelViewQueue.instance.Show("DecalEditor");
     }
 
     public void Create()
@@ -243,7 +243,7 @@ public class DecalPanel : Singleton<DecalPanel>
 
         RecreateButtons();
         _inkCanvas.SetDecal(decal);
-        Singleton<PanelViewQueue>.instance.Show("DecalEditor");
+        PanelViewQueue.instance.Show("DecalEditor");
     }
 
     public void Remove(Decal decal)
@@ -286,7 +286,7 @@ public class DecalPanel : Singleton<DecalPanel>
             return;
         }
 
-        TuningSingelton<DecalController>.instance.SetDecal(_activeDecal);
+        DecalController.instance.SetDecal(_activeDecal);
         _buyButton.UpdateButton(_activeDecal);
         // The car is saved only after the decal is set, so the stored state includes it.
         GarageController.CurrentCar.Save(typeof(DecalController));
@@ -301,7 +301,7 @@ public class DecalPanel : Singleton<DecalPanel>
         // Leaving drops the preview and restores the car's own texture.
         _activeDecal = null;
         ActiveButton(null);
-        TuningSingelton<DecalController>.instance.ReturnTexture();
-        Singleton<PanelViewQueue>.instance.Hide();
+        DecalController.instance.ReturnTexture();
+        PanelViewQueue.instance.Hide();
     }
 }

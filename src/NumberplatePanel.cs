@@ -14,7 +14,7 @@ public class NumberplatePanel : MonoBehaviour
 	[SerializeField]
 	private CUIColorPicker _colorPicker;
 
-	private static NumberController Plates => TuningSingelton<NumberController>.instance;
+	private static NumberController Plates => NumberController.instance;
 
 	private void Awake()
 	{
@@ -39,6 +39,6 @@ public class NumberplatePanel : MonoBehaviour
 	public void Back()
 	{
 		GarageController.CurrentCar.Reload(typeof(NumberController));
-		Singleton<PanelViewQueue>.instance.Hide();
+		PanelViewQueue.instance.Hide();
 	}
 }

@@ -187,7 +187,7 @@ public class ServerList : Photon.MonoBehaviour
         { StopCoroutine(_getRooms); }
         if (PhotonNetwork.insideLobby)
         { PhotonNetwork.LeaveLobby(); }
-        Singleton<PanelViewQueue>.instance.Hide();
+        PanelViewQueue.instance.Hide();
     }
 
     public void OnJoinedRoom()

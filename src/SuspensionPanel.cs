@@ -27,13 +27,13 @@ public class SuspensionPanel : MonoBehaviour
 		GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Coins", _cost, "Parts", "Suspension");
 		GarageController.CurrentCar.Save(typeof(SuspensionController));
 		GarageController.UpdateCarIcon();
-		Singleton<PanelViewQueue>.instance.Hide();
+		PanelViewQueue.instance.Hide();
 	}
 
 	public void Back()
 	{
 		// Leaving without paying reloads the saved suspension settings before the panel hides.
 		GarageController.CurrentCar.Reload(typeof(SuspensionController));
-		Singleton<PanelViewQueue>.instance.Hide();
+		PanelViewQueue.instance.Hide();
 	}
 }

@@ -40,12 +40,12 @@ public class WheelButton : MonoBehaviour
 
             // The installed check comes first, so an installed size gets the installed colour even
             // though it is also purchased.
-            if (object.Equals(TuningSingelton<WheelController>.instance.CurrentWheel, wheelObject))
+            if (object.Equals(WheelController.instance.CurrentWheel, wheelObject))
             {
                 _sizeButtons[i].GetComponentInChildren<Text>().color = _installedColor;
                 _installedIcon.SetActive(true);
             }
-            else if (TuningSingelton<WheelController>.instance.Purchased(wheelObject))
+            else if (WheelController.instance.Purchased(wheelObject))
             {
                 _sizeButtons[i].GetComponentInChildren<Text>().color = _purchasedColor;
             }
@@ -59,12 +59,12 @@ public class WheelButton : MonoBehaviour
     private void Awake()
     {
         _animation = GetComponent<Animation>();
-        gameObject.GetComponent<Button>().onClick.AddListener(() => { Singleton<WheelPanel>.instance.ActiveButton(this); });
+        gameObject.GetComponent<Button>().onClick.AddListener(() => { WheelPanel.instance.ActiveButton(this); });
     }
 
     public void Click(int size)
     {
-        Singleton<WheelPanel>.instance.SelectWheel(new Wheel(_wheelID, (byte)size));
+        WheelPanel.instance.SelectWheel(new Wheel(_wheelID, (byte)size));
     }
 
     public void DisableButton()

@@ -57,7 +57,7 @@ public class WheelPanel : Singleton<WheelPanel>
         if(_activeButton)
             _activeButton.DisableButton();
         _activeButton = null;
-        _activeWheel = TuningSingelton<WheelController>.instance.CurrentWheel;
+        _activeWheel = WheelController.instance.CurrentWheel;
         buyButton.UpdateButton(_activeWheel);
     }
 
@@ -66,7 +66,7 @@ public class WheelPanel : Singleton<WheelPanel>
     /// </summary>
     public void SelectWheel(Wheel wheel)
     {
-        TuningSingelton<WheelController>.instance.Enable(wheel);
+        WheelController.instance.Enable(wheel);
         _activeWheel = wheel;
         buyButton.UpdateButton(wheel);
     }
@@ -99,18 +99,18 @@ public class WheelPanel : Singleton<WheelPanel>
     public void BuyClick()
     {
         // Nothing happens when the selected wheel is already fitted.
-        if (object.Equals(_activeWheel, TuningSingelton<WheelController>.instance.CurrentWheel)) return;
+        if (object.Equals(_activeWheel, WheelController.instance.CurrentWheel)) return;
 
-        if (!TuningSingelton<WheelController>.instance.Purchased(_activeWheel))
+        if (!WheelController.instance.Purchased(_activeWheel))
         {
             string message = I2.Loc.ScriptLocalization.Get("WHEEL_BUY") + "\n<b>" + I2.Loc.ScriptLocalization.Get("COST").Replace("<price>", "$" + _cost.ToString("N0")) + "</b>";
             PopUpController.instance.ShowPopUp(I2.Loc.ScriptLocalization.Get("CONFIRM").ToUpper(), message, null, Buy);
         }
         else
         {
-            if (object.Equals(TuningSingelton<WheelController>.instance.CurrentWheel, _activeWheel)) return;
+            if (object.Equals(WheelController.instance.CurrentWheel, _activeWheel)) return;
 
-            TuningSingelton<WheelController>.instance.Install(_activeWheel);
+            WheelController.instance.Install(_activeWheel);
 
             CompleteBuy();
         }
@@ -127,7 +127,7 @@ public class WheelPanel : Singleton<WheelPanel>
         // Wheel 3 in size 1 is logged as item "Wheel:ID3:1".
         GameAnalyticsSDK.GameAnalytics.NewResourceEvent(GameAnalyticsSDK.GAResourceFlowType.Sink, "Coins", _cost, "Parts", "Wheel:ID" + _activeWheel.ID + ":" + _activeWheel.Size);
 
-        TuningSingelton<WheelController>.instance.Purchase();
+        WheelController.instance.Purchase();
 
         CompleteBuy();
     }
@@ -151,10 +151,10 @@ public class WheelPanel : Singleton<WheelPanel>
     public void BackButton()
     {
         // The controller is refreshed only when the previewed wheel differs from the fitted one.
-        if (!object.Equals(TuningSingelton<WheelController>.instance.CurrentWheel, _activeWheel))
+        if (!object.Equals(WheelController.instance.CurrentWheel, _activeWheel))
         {
-            TuningSingelton<WheelController>.instance.Refresh();
+            WheelController.instance.Refresh();
         }
-        Singleton<PanelViewQueue>.instance.Hide();
+        PanelViewQueue.instance.Hide();
     }
 }
